@@ -1,0 +1,793 @@
+using System;
+using System.Data;
+using System.Diagnostics;
+using System.Drawing;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
+using DoTLicense;
+using DoHTML;
+using HtmlAgilityPack;
+using OpenQA.Selenium;
+using OpenQA.Selenium.Chrome;
+using OpenQA.Selenium.Edge;
+using OpenQA.Selenium.IE;
+using OpenQA.Selenium.Remote;
+
+namespace MeltaRix
+{
+    [StandardModule]
+    sealed class Module1
+    {
+        public static mSQL mSQL = new mSQL("sqlhost.example", "Podcast_Scores");
+
+        public static Random myRandom = new Random();
+
+        [STAThread]
+        public static void Main()
+        {
+            try
+            {
+                //Make New Window Large
+                IntPtr WindowHandle = Process.GetCurrentProcess().MainWindowHandle;
+                Center(WindowHandle, new Size(900, 1100));
+                //Get Youtube List 
+                DataTable YList;
+                while (true)
+                {
+                    YList = mSQL.GetDataTable("ByDate", "Date", "DESC", "", "", "", "", "", "", "", "");
+                    if (Information.IsDBNull(RuntimeHelpers.GetObjectValue(YList)))
+                        YList = (DataTable)null;
+                    if (YList != null)
+                    {
+                        if (YList.Rows.Count == 0)
+                            YList = (DataTable)null;
+                    }
+                    if (YList != null)
+                        break;
+                    Thread.Sleep(5000);
+                    Console.WriteLine("Could not get ByDate. Trying again");
+                }
+                string Computer = Strings.Trim(My.MyProject.Computer.Name).Replace("Do", "").Replace("do", "").Replace("DO", "");
+                if (!Versioned.IsNumeric((object)Computer))
+                    Computer = Conversions.ToString(80);
+                Console.WriteLine("Operating on Computer " + Computer);
+                if (Conversions.ToDouble(Computer) == 10.0)
+                    Podcast(YList, 5, 300);
+            }
+            catch (Exception ex)
+            {
+                ProjectData.SetProjectError(ex);
+                Exception exception = ex;
+                Console.WriteLine(":::::::::::::::::::: ERROR in Main " + exception.ToString() + " " + DateAndTime.Now.ToLongTimeString());
+                ProjectData.ClearProjectError();
+            }
+            finally
+            {
+                Thread.Sleep(60000);
+                Main();
+            }
+        }
+
+        public static void LookForYVideo(DataTable YList)
+        {
+            try
+            {
+                int index = 0;
+                while (true)
+                {
+                    string url = Conversions.ToString(YList.Rows[index]["YouTube"]);
+                    if (!Strings.LCase(url).Contains("https://youtu.be/"))
+                    {
+                        object obj = RuntimeHelpers.GetObjectValue(YList.Rows[index]["Date"]);
+                        if (Conversions.ToDate(obj).DayOfYear < DateAndTime.Now.DayOfYear)
+                        {
+                            IWebDriver webDriver = (IWebDriver)new EdgeDriver();
+                            string first = GetAddressOfFirstHitonGoogle(ref webDriver, url);
+                            if (first.Contains("watch"))
+                            {
+                                string[] strArray = first.Split(new char[] { '=' });
+                                if (Information.UBound(strArray, 1) > 0)
+                                     first = "https://youtu.be/" + strArray[1];
+                            }
+                            if (!Strings.LCase(first).Contains("error") & !Strings.LCase(first).Contains("search"))
+                            {
+                                mSQL.UpdateValue("ByDate", "YouTube", first, "YouTube", url, "", "", "", "");
+                            }
+                            else
+                            {
+                                ++index;
+                                if (index < YList.Rows.Count)
+                                    continue;
+                            }
+                        }
+                        else
+                        {
+                            ++index;
+                            if (index < YList.Rows.Count)
+                                continue;
+                        }
+                    }
+                    break;
+                }
+            }
+            catch (Exception ex)
+            {
+                ProjectData.SetProjectError(ex);
+                Exception exception = ex;
+                Console.BackgroundColor = ConsoleColor.DarkRed;
+                Console.WriteLine(exception.ToString());
+                Console.BackgroundColor = ConsoleColor.Black;
+                ProjectData.ClearProjectError();
+            }
+        }
+
+        public static void Podcast(DataTable YList, int Wait, int Sleep)
+        {
+            EdgeDriver myDriver = (EdgeDriver)null;
+            try
+            {
+                myDriver = SetDriver();
+                Console.BackgroundColor = ConsoleColor.DarkBlue;
+                Console.WriteLine(":::::::::::::::::::: Looking for YouTube Videos ");
+                Console.BackgroundColor = ConsoleColor.Black;
+                LookForYVideo(YList);
+                Console.BackgroundColor = ConsoleColor.DarkBlue;
+                Console.WriteLine(":::::::::::::::::::: Starting to updating downloads at " + DateAndTime.Now.ToLongTimeString() + " ::::::::::::::");
+                Console.BackgroundColor = ConsoleColor.Black;
+                IWebDriver driver1 = (IWebDriver)myDriver;
+                UpDateDownload(ref driver1);
+                myDriver = (EdgeDriver)driver1;
+                Console.BackgroundColor = ConsoleColor.DarkBlue;
+                Console.WriteLine(":::::::::::::::::::: Starting to update podcasts at " + DateAndTime.Now.ToLongTimeString() + " ::::::::::::::");
+                Console.BackgroundColor = ConsoleColor.Black;
+                IWebDriver driver2 = (IWebDriver)myDriver;
+                bool FirstTime = Update(ref driver2, 0);
+                myDriver = (EdgeDriver)driver2;
+                Console.BackgroundColor = ConsoleColor.DarkBlue;
+                Console.WriteLine(":::::::::::::::::::: Starting to get new podcasts at " + DateAndTime.Now.ToLongTimeString() + " ::::::::::::::");
+                Console.BackgroundColor = ConsoleColor.Black;
+                if (DateAndTime.Now.Hour > 16 & DateAndTime.Now.Hour < 22)
+                {
+                    IWebDriver driver3 = (IWebDriver)myDriver;
+                    GetNewEpisodes(ref driver3, FirstTime);
+                    myDriver = (EdgeDriver)driver3;
+                }
+                Console.BackgroundColor = ConsoleColor.DarkBlue;
+                Console.WriteLine(":::::::::::::::::::: Waiting Podcast for " + Conversions.ToString(Wait) + " minutes ::");
+                Console.BackgroundColor = ConsoleColor.Black;
+                Thread.Sleep(checked((int)Math.Round(checked((double)myRandom.NextDouble() * (double)Wait * 60.0 * 1000.0))));
+            }
+            catch (Exception ex)
+            {
+                ProjectData.SetProjectError(ex);
+                Exception exception = ex;
+                Console.BackgroundColor = ConsoleColor.DarkRed;
+                Console.WriteLine(":::::::::::::::::::: Error in Podcast at " + DateAndTime.Now.ToLongTimeString() + " " + exception.ToString() + "::::::::::::::");
+                Console.BackgroundColor = ConsoleColor.Black;
+                ProjectData.ClearProjectError();
+            }
+            finally
+            {
+                KillDriver(ref myDriver, "Podcast");
+                double Minutes = Conversion.Int(Math.Max(5.0, (double)myRandom.NextDouble() * (double)Sleep));
+                Console.BackgroundColor = ConsoleColor.DarkBlue;
+                Console.WriteLine(":::::::::::::::::::: Sleeping Podcast for " + Conversions.ToString(Minutes) + " minutes ::");
+                Console.BackgroundColor = ConsoleColor.Black;
+                Thread.Sleep(checked((int)Math.Round(Minutes * 60.0 * 1000.0)));
+                Podcast(YList, Wait, Sleep);
+            }
+        }
+
+        public static void KillDriver(ref EdgeDriver myDriver, string whichone)
+        {
+            try
+            {
+                Console.BackgroundColor = ConsoleColor.DarkBlue;
+                Console.WriteLine(":::::::::::::::::::: Closing " + whichone + " at " + DateAndTime.Now.ToLongTimeString() + " ::");
+                Console.BackgroundColor = ConsoleColor.Black;
+                ((RemoteWebDriver)myDriver).Close();
+                ((RemoteWebDriver)myDriver).Quit();
+                ((IDisposable)((RemoteWebDriver)myDriver)).Dispose();
+            }
+            catch (Exception ex)
+            {
+                ProjectData.SetProjectError(ex);
+                Exception exception = ex;
+                ProjectData.ClearProjectError();
+            }
+        }
+
+        public static EdgeDriver SetDriver()
+        {
+            IWebDriver webDriver = (IWebDriver) new EdgeDriver();
+            webDriver.Manage().Timeouts().ImplicitWait = new TimeSpan(0, 5, 0);
+            webDriver.Manage().Timeouts().PageLoad.Add(TimeSpan.FromSeconds(300.0));
+            return (EdgeDriver)webDriver;
+        }
+
+        public static bool Update(ref IWebDriver myDriver, int start)
+        {
+            bool FirstTime = true;
+            try
+            {
+                DataTable dataTable = mSQL.GetDataTable("ByDate", "Date", "DESC", "", "", "", "", "", "", "", "");
+                int num1 = 0;
+                int num2 = 0;
+                string str = "";
+                int num3 = start;
+                int endIndex = checked(dataTable.Rows.Count - 1);
+                for (int rowIndex = num3; rowIndex <= endIndex; ++rowIndex)
+                {
+                    str = Strings.Trim(Conversions.ToString(dataTable.Rows[rowIndex]["DoID"]));
+                    bool flag = true;
+                    object objectValue = RuntimeHelpers.GetObjectValue(mSQL.GetValue("ByDate", "Updated", "DoID", str));
+                    if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(objectValue)))
+                    {
+                        DateTime now = DateTime.Parse(Conversions.ToString(DateAndTime.Now));
+                        TimeSpan timeSpan = now.Subtract(DateTime.Parse(Conversions.ToString(objectValue)));
+                        timeSpan = timeSpan.Duration();
+                        if (timeSpan.TotalMinutes < 300.0)
+                            flag = false;
+                    }
+                    if (flag)
+                    {
+                        string url = "https://anchor.fm/dashboard/episode/" + str;
+                         EdgeDriver driver = (EdgeDriver)myDriver; 
+                         bool LoggedIn = Login(url, ref driver, FirstTime);
+                         myDriver = (IWebDriver)driver;
+                         if (LoggedIn)
+                        {
+                            driver = (EdgeDriver)myDriver; 
+                            int Result = GetResult(ref driver);
+                           myDriver = (IWebDriver)driver; 
+                           num2 = Result;
+                            if (!Versioned.IsNumeric((object)num2))
+                                num2 = 0;
+                            if (num2 > 0)
+                            {
+                                mSQL.UpdateValue("ByDate", "R", Conversions.ToString(num2), "DoID", str, "", "", "", "");
+                                FirstTime = false;
+                            }
+                            else
+                            {
+                                myDriver.Close();
+                                myDriver.Quit();
+                                ((IDisposable)myDriver).Dispose();
+                                Console.WriteLine(str + " Abandoning >>>>>>>>");
+                                Thread.Sleep(5000);
+                                myDriver = (IWebDriver)new EdgeDriver();
+                                myDriver.Manage().Timeouts().ImplicitWait = new TimeSpan(0, 5, 0);
+                                TimeSpan pageLoad = myDriver.Manage().Timeouts().PageLoad;
+                                pageLoad.Add(TimeSpan.FromSeconds(300.0));
+                                FirstTime = true;
+                                continue;
+                            }
+                            TimeSpan timeSpan1 = DateAndTime.Now - Conversions.ToDate(dataTable.Rows[rowIndex]["Date"]);
+                            num1 = checked((int)Conversion.Int(timeSpan1.TotalDays));
+                            bool flag1 = false;
+                            if (!(num1 < 0))
+                            {
+                                mSQL.UpdateValue("ByDate", "Days", Conversions.ToString(num1), "DoID", str, "", "", "", "");
+                                if (num2 > 0)
+                                {
+                                    double num4 = Conversion.Int((double)num2 / Math.Log10(checked((double)(num1 + 2))) * 3.0);
+                                    mSQL.UpdateValue("ByDate", "Score", Conversions.ToString(num4), "DoID", str, "", "", "", "");
+                                    mSQL.UpdateValue("ByDate", "Updated", Conversions.ToString(DateAndTime.Now), "DoID", str, "", "", "", "");
+                                    Console.BackgroundColor = ConsoleColor.DarkBlue;
+                                    Console.WriteLine(str + " " + Conversions.ToString(num2) + " " + Conversions.ToString(num4) + " " + Conversions.ToString(num1) + " " + Conversions.ToString(dataTable.Rows[rowIndex]["Date"]) + " " + DateAndTime.Now.ToLongTimeString() + " ************************ ");
+                                    Console.BackgroundColor = ConsoleColor.Black;
+                                    flag1 = true;
+                                }
+                            }
+                            if (!flag1)
+                            {
+                                TimeSpan timeSpan2 = DateAndTime.Now - Conversions.ToDate(dataTable.Rows[rowIndex]["Date"]);
+                                num1 = checked((int)Conversion.Int(timeSpan2.TotalDays));
+                                num2 = Conversions.ToInteger(mSQL.GetValue("ByDate", "R", "DoID", str));
+                                object obj1 = RuntimeHelpers.GetObjectValue(dataTable.Rows[rowIndex]["Date"]);
+                                if (Information.IsDBNull(RuntimeHelpers.GetObjectValue(num1)))
+                                    num1 = Conversions.ToInteger("");
+                                if (Information.IsDBNull(RuntimeHelpers.GetObjectValue(num2)))
+                                    num2 = Conversions.ToInteger("");
+                                if (Information.IsDBNull(RuntimeHelpers.GetObjectValue(obj1)))
+                                    obj1 = (object)"";
+                                if (Versioned.IsNumeric((object)num1))
+                                {
+                                    mSQL.UpdateValue("ByDate", "Days", Conversions.ToString(num1), "DoID", str, "", "", "", "");
+                                    if (Versioned.IsNumeric((object)num2))
+                                    {
+                                        double num5 = Conversion.Int((double)num2 / Math.Log10(checked((double)(num1 + 2))) * 3.0);
+                                        mSQL.UpdateValue("ByDate", "Score", Conversions.ToString(num5), "DoID", str, "", "", "", "");
+                                    }
+                                }
+                                Console.BackgroundColor = ConsoleColor.DarkBlue;
+                                Console.WriteLine(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object)(str + " " + Conversions.ToString((object)num2) + " " + Conversions.ToString((object)num1) + " "), obj1), (object)" "), (object)DateAndTime.Now.ToLongDateString()), (object)" ??????????????? "));
+                                Console.BackgroundColor = ConsoleColor.Black;
+                            }
+                        }
+                        else
+                        {
+                            Console.BackgroundColor = ConsoleColor.DarkRed;
+                            Console.WriteLine(str + " Error Login >>>>>>>>");
+                            Console.BackgroundColor = ConsoleColor.Black;
+                        }
+                    }
+                    else
+                    {
+                        Console.BackgroundColor = ConsoleColor.DarkBlue;
+                        Console.WriteLine(str + " Skipping >>>>>>>>");
+                        Console.BackgroundColor = ConsoleColor.Black;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ProjectData.SetProjectError(ex);
+                Exception exception = ex;
+                Console.BackgroundColor = ConsoleColor.DarkRed;
+                Console.WriteLine(exception.ToString());
+                Console.BackgroundColor = ConsoleColor.Black;
+                ProjectData.ClearProjectError();
+            }
+            return FirstTime;
+        }
+
+        public static bool Login(string url, ref EdgeDriver mydriver, bool FirstTime)
+        {
+            bool flag;
+            try
+            {
+                mydriver.Navigate().GoToUrl(url);
+                if (FirstTime)
+                {
+                    IWebElement webElement1 = ((RemoteWebDriver)mydriver).FindElement(By.XPath("//input[contains(@id, 'email')]"));
+                    IWebElement webElement2 = ((RemoteWebDriver)mydriver).FindElement(By.XPath("//input[contains(@id, 'password')]"));
+                    webElement1.Clear();
+                    webElement1.SendKeys("host@mail.example");
+                    webElement2.Clear();
+                    webElement2.SendKeys("PASSWORD_PLACEHOLDER");
+                    ((RemoteWebDriver)mydriver).FindElement(By.XPath("//button[contains(@type, 'submit')]")).Submit();
+                }
+                flag = true;
+            }
+            catch (Exception ex)
+            {
+                ProjectData.SetProjectError(ex);
+                Exception exception = ex;
+                flag = false;
+                ProjectData.ClearProjectError();
+            }
+            return flag;
+        }
+
+        public static void GoogleSearch(EdgeDriver myDriver, string SearchString)
+        {
+            myDriver.Navigate().GoToUrl($"https://www.google.com/search?q=Sample+Podcast+Jane+Host+Guest+Name+YouTube");
+            Thread.Sleep(10000);
+            HTML myHTML = new HTML(myDriver.PageSource);
+            string SAnswer = myHTML.GetOneOuter("body");
+            Console.WriteLine(SAnswer);
+            Console.ReadLine();
+            string[] SAnswers = SAnswer.Split(new char[] { '/' });
+            int endIndex = Information.UBound(SAnswers, 1);
+            for(int i = 0; i <= endIndex; ++i)
+            {
+                Console.WriteLine(SAnswers[i]);
+                Console.ReadLine();
+            }
+            string AnswerString = myHTML.GetStringInBetween(ref SAnswer, "href=");
+            Console.WriteLine(SAnswer.Contains("href="));
+            Console.WriteLine(AnswerString[1]);
+        }
+
+        public static void Login(string url, ref EdgeDriver mydriver, string user, string pass, string buttontext)
+        {
+            try
+            {
+                mydriver.Navigate().GoToUrl(url);
+                IWebElement webElement1 = ((RemoteWebDriver)mydriver).FindElement(By.XPath("//input[contains(@id, 'emailInput')]"));
+                IWebElement webElement2 = ((RemoteWebDriver)mydriver).FindElement(By.XPath("//input[contains(@id, 'txtPasswword')]"));
+                webElement1.Clear();
+                webElement1.SendKeys(user);
+                webElement2.Clear();
+                webElement2.SendKeys(pass);
+                ((RemoteWebDriver)mydriver).FindElement(By.XPath("//button[contains(@type, 'submit')]")).Submit();
+            }
+            catch (Exception ex)
+            {
+                ProjectData.SetProjectError(ex);
+                Exception exception = ex;
+                Console.WriteLine(exception.ToString());
+                ProjectData.ClearProjectError();
+            }
+        }
+
+        public static int GetResult(ref EdgeDriver myDriver)
+        {
+            int tries = 0;
+            string s;
+            while (true)
+            {
+                Thread.Sleep(1000);
+                s = "";
+                string str1 = myDriver.PageSource;
+                string str2 = Regex.Split(str1, " Total number of plays")[0];
+                int num = checked(str2.Length - 1);
+                for (int startIndex = num; startIndex >= 0; startIndex += -1)
+                {
+                    if (Versioned.IsNumeric((object)str2.ElementAt(startIndex)))
+                        s += Conversions.ToString(str2.ElementAt(startIndex));
+                    else
+                        break;
+                }
+                if (Versioned.IsNumeric((object)s))
+                    break;
+                else if (tries < 60)
+                {
+                    ++tries;
+                    Console.WriteLine(Conversions.ToString(tries) + " " + s);
+                }
+                else
+                {
+                    s = Conversions.ToString(0);
+                    break;
+                }
+            }
+            s = Strings.StrReverse(s);
+            return Conversions.ToInteger(s);
+        }
+
+        public static string GetSpotify(ref IWebDriver myDriver)
+        {
+            string url = "https://open.spotify.com/show/SHOW_ID_PLACEHOLDER";
+            myDriver.Navigate().GoToUrl(url);
+            Thread.Sleep(10000);
+            HTML htmL = new HTML(myDriver.PageSource);
+            string Body = htmL.GetOneOuter("body");
+            string stringInBetween = htmL.GetStringInBetween(ref Body, "/episode/", "><h4 class=");
+            string Spotify = "https://open.spotify.com/episode/" + stringInBetween;
+            return Spotify;
+        }
+
+        public static string GetAnchor(ref IWebDriver myDriver)
+        {
+            string url = "https://anchor.fm/samplepodcast";
+            myDriver.Navigate().GoToUrl(url);
+            Thread.Sleep(10000);
+            HTML htmL = new HTML(myDriver.PageSource);
+            string Body = htmL.GetOneOuter("body");
+            string stringInBetween = htmL.GetStringInBetween(ref Body, "https://anchor.fm/samplepodcast/episodes/", "data-vars-outbound-link=").Replace("\"", "");
+            string Anchor = "https://anchor.fm/samplepodcast/episodes/" + Strings.Trim(stringInBetween);
+            return Anchor;
+        }
+
+        public static string GetGoogle(ref IWebDriver myDriver)
+        {
+            string url = "https://podcasts.google.com/feed/FEED_ID_PLACEHOLDER==";
+            myDriver.Navigate().GoToUrl(url);
+            Thread.Sleep(10000);
+            HTML htmL = new HTML(myDriver.PageSource);
+            HtmlNode[] nodesContaining = htmL.GetNodesContaining("body", "D9uPgd", "jsname", "ma59G");
+            int num = checked(nodesContaining.Count() - 1);
+            for (int index = 0; index <= num; ++index)
+            {
+                HTML htmlHtml = htmL;
+                string String = nodesContaining[index].OuterHtml;
+                return htmlHtml.GetStringInBetween(ref String, "href=", " data").Replace("./", "https://podcasts.google.com/");
+            }
+            return "None";
+        }
+
+        public static string GetAddressOfFirstHitonGoogle(ref IWebDriver myDriver, string mySearch)
+        {
+            try
+            {
+                string url = mySearch;
+                myDriver.Navigate().GoToUrl(url);
+                Thread.Sleep(10000);
+                HTML htmL = new HTML(myDriver.PageSource);
+                string Body = htmL.GetOneOuter("body");
+                string str = "";
+                string[] strArray1 = mySearch.Split(new char[] { '+' });
+                string stringToReplace = strArray1[Information.UBound(strArray1, 1) - 2].Replace(",", "");
+                string stringToReplace2 = strArray1[Information.UBound(strArray1, 1) - 1].Replace(",", "");
+                if (Body.Contains(stringToReplace) & Body.Contains(stringToReplace2))
+                {
+                    str = htmL.GetStringInBetween(ref Body, "https://www.youtube.com/watch?", "data-ved=");
+                    string[] strArray2 = str.Split(new char[] { ' ' });
+                    str = strArray2[0].Replace("\"", "");
+                }
+                EdgeDriver driver = (EdgeDriver)myDriver;
+                KillDriver(ref driver, "Google");
+                myDriver = (IWebDriver)driver;
+                return "https://www.youtube.com/watch" + str;
+            }
+            catch (Exception ex)
+            {
+                ProjectData.SetProjectError(ex);
+                Exception exception = ex;
+                ProjectData.ClearProjectError();
+                return mySearch;
+            }
+        }
+
+        public static string GetAudioBurst(ref IWebDriver myDriver)
+        {
+            string url1 = "https://creators.audioburst.com/highlights";
+            string url2 = url1;
+            EdgeDriver driver = (EdgeDriver)myDriver;
+            Login(url2, ref driver, "host@mail.example", "PASSWORD_PLACEHOLDER", "");
+            myDriver = (IWebDriver)driver;
+            HTML htmL = new HTML(myDriver.PageSource);
+            string Body = htmL.GetOneOuter("body");
+            return Body;
+        }
+
+        public static string GetYouTube(ref IWebDriver myDriver)
+        {
+            string url = "https://www.youtube.com/playlist?list=PLAYLIST_ID_PLACEHOLDER";
+            myDriver.Navigate().GoToUrl(url);
+            Thread.Sleep(10000);
+            HTML htmL = new HTML(myDriver.PageSource);
+            string Body = htmL.GetOneOuter("body");
+            return Body;
+        }
+
+        public static void GetNewEpisodes(ref IWebDriver myDriver, bool FirstTime)
+        {
+            try
+            {
+                string url = "https://anchor.fm/dashboard/episodes/";
+                int ClickTime;
+                if (FirstTime)
+                {
+                    string url1 = url;
+                    EdgeDriver driver = (EdgeDriver)myDriver;
+                    Login(url1, ref driver, true);
+                    myDriver = (IWebDriver)driver; 
+                }
+                else
+                    myDriver.Navigate().GoToUrl(url);
+                ClickTime = 0;
+                HTML htmL;
+                HtmlNode htmlNode;
+                while (true)
+                {
+                    myDriver.Manage().Window.Maximize();
+                    Thread.Sleep(10000);
+                    htmL = new HTML(myDriver.PageSource);
+                    htmlNode = htmL.GetNodeContaining("body", "css-urc5lr", "class", "css-urc5lr");
+                    if (htmlNode != null || ClickTime >= 60)
+                        break;
+                    ++ClickTime;
+                    
+                }
+                HtmlNode[] children = htmL.GetChildNodes(htmlNode);
+                string[] strArray1 = new string[1];
+                int endIndex = checked((int)children.Length - 1);
+                for (int index = 0; index <= endIndex; ++index)
+                {
+                    string html1 = children[index].OuterHtml;
+                    if (!Strings.LCase(html1).Contains("scheduled for"))
+                    {
+                        string s1 = htmL.GetStringInBetween(ref html1, "episode-", "navigate to podcast episode:");
+                        string[] strArray2 = s1.Split(new char[] { ' ' });
+                        s1 = strArray2[0].Replace("\"", "");
+                        string stringInBetween1 = Strings.Trim(htmL.GetStringInBetween(ref html1, "navigate to podcast episode:", "</div></div><div class="));
+                        string[] strArray3 = stringInBetween1.Split(new char[] { '>' });
+                        string urlified = strArray3[0];
+                        s1 = s1 + " DOD " + urlified;
+                        if (!s1.Contains("ERROR"))
+                        {
+                            strArray1[Information.UBound(strArray1, 1)] = s1;
+                            strArray1 = (string[])Utils.CopyArray((Array)strArray1, (Array)new string[checked((int)strArray1.Length + 1)]);
+                        }
+                    }
+                }
+                if (Information.UBound(strArray1, 1) > 0)
+                {
+                    strArray1 = (string[])Utils.CopyArray((Array)strArray1, (Array)new string[checked(Information.UBound(strArray1, 1) - 1 + 1)]);
+                    int endIndex2 = Information.UBound(strArray1, 1);
+                    for (int index = 0; index <= endIndex2; ++index)
+                    {
+                        string[] strArray2 = Regex.Split(strArray1[index], " DOD ");
+                        DataTable dataTable = mSQL.GetDataTable("ByDate", "", "ASC", "DoID", strArray2[0], "", "", "", "", "", "");
+                        if (dataTable != null)
+                        {
+                            if (dataTable.Rows.Count == 0)
+                                dataTable = (DataTable)null;
+                        }
+                        if (dataTable == null)
+                        {
+                            object[] objArray = new object[14]
+                            {
+                                (object) strArray2[0],
+                                (object) strArray2[1],
+                                null,
+                                (object) 2,
+                                (object) Conversions.ToDate(DateAndTime.Now.ToShortDateString()),
+                                (object) 2,
+                                (object) 250,
+                                null,
+                                null,
+                                null,
+                                null,
+                                null,
+                                null,
+                                null
+                            };
+                            object objectValue = RuntimeHelpers.GetObjectValue(mSQL.GetValue("ByDate", "DoID", "DoID", Conversions.ToString(objArray[0])));
+                            if (Information.IsDBNull(RuntimeHelpers.GetObjectValue(objectValue)))
+                                objectValue = (object)"";
+                            objArray[2] = (object)"";
+                            if (Operators.CompareString(Strings.Trim(Conversions.ToString(objectValue)), Strings.Trim(Conversions.ToString(objArray[0])), false) != 0)
+                            {
+                                string title = Strings.LCase(Conversions.ToString(objArray[1]));
+                                if (title.Contains("philosophy") | title.Contains("economics"))
+                                    objArray[2] = (object)"Social";
+                                else if (title.Contains("neuro") | title.Contains("bioengineering") | title.Contains("therapeutic"))
+                                    objArray[2] = (object)"Life";
+                                else if (title.Contains("physics") | title.Contains("computer") | title.Contains("engineering"))
+                                    objArray[2] = (object)"Physical";
+                                url = "https://anchor.fm/dashboard/episode/" + Conversions.ToString(objArray[0]);
+                                myDriver.Navigate().GoToUrl(url);
+                                HtmlNode htmlNode1;
+                                while (true)
+                                {
+                                    htmL = new HTML(myDriver.PageSource);
+                                    htmlNode1 = htmL.GetNodeContaining("body", "css-qf46r9", "class", "css-qf46r9");
+                                    if (htmlNode1 != null || ClickTime >= 60)
+                                        break;
+                                    ++ClickTime;
+                                    Console.WriteLine(">" + Conversions.ToString(ClickTime));
+                                }
+                                string s1 = htmlNode1.OuterHtml;
+                                string stringInBetween2 = htmL.GetStringInBetween(ref s1, "><div><p>", "</p>");
+                                objArray[11] = (object)DateAndTime.Now.AddHours(-8.0);
+                                objArray[12] = (object)GetAnchor(ref myDriver);
+                                objArray[7] = (object)stringInBetween2;
+                                if (Operators.CompareString(Conversions.ToString(objArray[2]), "", false) == 0)
+                                {
+                                    string description = Strings.LCase(Conversions.ToString(objArray[7]));
+                                    if (description.Contains("philosophy") | description.Contains("economics"))
+                                        objArray[2] = (object)"Social";
+                                    else if (description.Contains("neuro") | description.Contains("bioengineering") | description.Contains("therapeutic"))
+                                        objArray[2] = (object)"Life";
+                                    else if (description.Contains("physics") | description.Contains("computer") | description.Contains("engineering"))
+                                        objArray[2] = (object)"Physical";
+                                }
+                                string[] strArray3 = Conversions.ToString(objArray[1]).Split(new char[] { ' ' });
+                                if (Information.UBound(strArray3, 1) > 1)
+                                {
+                                    objArray[9] = (object)("https://www.google.com/search?q=Sample+Podcast+Jane+Host+" + strArray3[1] + "+" + strArray3[2].Replace(",", "") + "+YouTube");
+                                    objArray[8] = (object)("http://search.audioburst.com/search?q=" + strArray3[1] + "+" + strArray3[2]);
+                                }
+                                objArray[10] = (object)GetSpotify(ref myDriver);
+                                objArray[13] = (object)GetGoogle(ref myDriver);
+                                mSQL.InsertData(objArray, "ByDate");
+                            }
+                        }
+                    }
+                }
+                
+            }
+            catch (Exception ex)
+            {
+                ProjectData.SetProjectError(ex);
+                Exception exception = ex;
+                Console.BackgroundColor = ConsoleColor.DarkRed;
+                Console.WriteLine(exception.ToString());
+                Console.BackgroundColor = ConsoleColor.Black;
+                ProjectData.ClearProjectError();
+            }
+        }
+
+        public static void UpDateDownload(ref IWebDriver myDriver)
+        {
+            try
+            {
+                string url = "https://podcasts.google.com/feed/FEED_ID_PLACEHOLDER";
+                myDriver.Navigate().GoToUrl(url);
+                int num = 0;
+                HTML htmL;
+                HtmlNode htmlNode;
+                while (true)
+                {
+                    Thread.Sleep(1000);
+                    htmL = new HTML(myDriver.PageSource);
+                    htmlNode = htmL.GetNodeContaining("body", "list", "jsname", "quCAxd");
+                    if (htmlNode != null || num >= 60)
+                        break;
+                    ++num;
+                    Console.WriteLine(num);
+                }
+                HtmlNode[] children = htmL.GetChildNodes(htmlNode);
+                string[] strArray1 = { "", "" };
+                Console.WriteLine("Children = " + Conversions.ToString(children.Count()));
+                int endIndex = checked((int)children.Length - 1);
+                for (int index = 0; index <= endIndex; index += 2)
+                {
+                    string String = children[index].OuterHtml;
+                    try
+                    {
+                        HTML htmlHtml = htmL;
+                        string html1 = children[index].OuterHtml;
+                        string stringInBetween1 = htmlHtml.GetStringInBetween(ref html1, "href=", " data").Replace("./", "https://podcasts.google.com/");
+                        string stringInBetween2 = htmL.GetStringInBetween(ref String, "e3ZUqe", "</div>");
+                        string[] strArray2 = stringInBetween2.Split(new char[] { '>' });
+                        strArray1[0] = Strings.Trim(strArray2[1]);
+                        strArray1[0] = strArray1[0].Replace("&amp; ", "& ");
+                        strArray2 = strArray1[0].Split(new char[] { ' ' });
+                        strArray1[0] = strArray2[1] + " " + strArray2[2];
+                        stringInBetween2 = htmL.GetStringInBetween(ref String, "Kwyn5e;", "jscontroller");
+                        strArray2 = stringInBetween2.Split(new char[] { ';' });
+                        strArray1[1] = Strings.Trim(strArray2[0]);
+                        object objectValue = RuntimeHelpers.GetObjectValue(mSQL.GetLikeValue("ByDate", "DoID", "Episode", strArray1[0]));
+                        if (Strings.Len(RuntimeHelpers.GetObjectValue(objectValue)) > 1)
+                        {
+                            object obj = RuntimeHelpers.GetObjectValue(mSQL.GetValue("ByDate", "Anchor", "DoID", Conversions.ToString(objectValue)));
+                            if (Information.IsDBNull(RuntimeHelpers.GetObjectValue(obj)))
+                                obj = (object)"";
+                            if (Strings.Len(Conversions.ToString(obj)) > 2)
+                            {
+                                mSQL.UpdateValue("ByDate", "Anchor", strArray1[1], "DoID", Conversions.ToString(objectValue), "", "", "", "");
+                                mSQL.UpdateValue("ByDate", "Google", stringInBetween1, "DoID", Conversions.ToString(objectValue), "", "", "", "");
+                            }
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        ProjectData.SetProjectError(ex);
+                        Exception exception = ex;
+                        Console.WriteLine(":::::" + exception.ToString());
+                        ProjectData.ClearProjectError();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ProjectData.SetProjectError(ex);
+                Exception exception = ex;
+                Console.BackgroundColor = ConsoleColor.DarkRed;
+                Console.WriteLine(exception.ToString());
+                Console.BackgroundColor = ConsoleColor.Black;
+                ProjectData.ClearProjectError();
+            }
+        }
+
+        [DllImport("user32.dll", EntryPoint = "SetWindowPos", SetLastError = true)]
+        private static extern bool SetWindowPos(
+          IntPtr hWnd,
+          IntPtr hWndInsertAfter,
+          int X,
+          int Y,
+          int cx,
+          int cy,
+          uint uFlags);
+
+        [DllImport("user32.dll", EntryPoint = "GetSystemMetrics")]
+        private static extern int GetSystemMetrics(int SmIndex);
+
+        public static void Center(IntPtr handle, Size sz)
+        {
+            int num1 = 4;
+            int num2 = 64;
+            int smIndex1 = checked((int)0.0);
+            int smIndex2 = checked((int)1.0);
+            int systemMetrics1 = GetSystemMetrics(smIndex1);
+            int systemMetrics2 = GetSystemMetrics(smIndex2);
+            double num3 = (double)checked(systemMetrics1 - sz.Width) / 2.0;
+            double num4 = (double)checked(systemMetrics2 - sz.Height) / 2.0;
+            double x = 950;
+            double y = 10;
+            int hWndInsertAfter = 0;
+            uint uFlags = checked((uint)(num1 | num2));
+            SetWindowPos(handle, (IntPtr) hWndInsertAfter, checked((int)Math.Round(x)), checked((int)Math.Round(y)), sz.Width, sz.Height, uFlags);
+        }
+    }
+}
