@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
-using DoTLicense;
 using DoHTML;
 using HtmlAgilityPack;
 using OpenQA.Selenium;
