@@ -14,7 +14,7 @@ using Newtonsoft.Json.Linq;
 static class Program
 {
     static readonly string Web = Environment.GetEnvironmentVariable("STUB_WEB") ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "web");
-    static HtmlDocument Page = Load("about:blank");
+    static HtmlDocument Page = new HtmlDocument();
     static readonly List<HtmlNode> Elements = new List<HtmlNode>();
 
     static void Main(string[] args)
