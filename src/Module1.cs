@@ -29,6 +29,7 @@ namespace MeltaRix
         [STAThread]
         public static void Main()
         {
+            while (true)
             try
             {
                 //Make New Window Large
@@ -68,7 +69,6 @@ namespace MeltaRix
             finally
             {
                 Thread.Sleep(60000);
-                Main();
             }
         }
 
@@ -83,7 +83,7 @@ namespace MeltaRix
                     if (!Strings.LCase(url).Contains("https://youtu.be/"))
                     {
                         object obj = RuntimeHelpers.GetObjectValue(YList.Rows[index]["Date"]);
-                        if (Conversions.ToDate(obj).DayOfYear < DateAndTime.Now.DayOfYear)
+                        if (Conversions.ToDate(obj).Date < DateAndTime.Today)
                         {
                             IWebDriver webDriver = (IWebDriver)new EdgeDriver();
                             string first = GetAddressOfFirstHitonGoogle(ref webDriver, url);
@@ -128,6 +128,7 @@ namespace MeltaRix
         public static void Podcast(DataTable YList, int Wait, int Sleep)
         {
             EdgeDriver myDriver = (EdgeDriver)null;
+            while (true)
             try
             {
                 myDriver = SetDriver();
@@ -178,7 +179,6 @@ namespace MeltaRix
                 Console.WriteLine(":::::::::::::::::::: Sleeping Podcast for " + Conversions.ToString(Minutes) + " minutes ::");
                 Console.BackgroundColor = ConsoleColor.Black;
                 Thread.Sleep(checked((int)Math.Round(Minutes * 60.0 * 1000.0)));
-                Podcast(YList, Wait, Sleep);
             }
         }
 
@@ -205,7 +205,7 @@ namespace MeltaRix
         {
             IWebDriver webDriver = (IWebDriver) new EdgeDriver();
             webDriver.Manage().Timeouts().ImplicitWait = new TimeSpan(0, 5, 0);
-            webDriver.Manage().Timeouts().PageLoad.Add(TimeSpan.FromSeconds(300.0));
+            webDriver.Manage().Timeouts().PageLoad = webDriver.Manage().Timeouts().PageLoad.Add(TimeSpan.FromSeconds(300.0));
             return (EdgeDriver)webDriver;
         }
 
@@ -262,7 +262,7 @@ namespace MeltaRix
                                 myDriver = (IWebDriver)new EdgeDriver();
                                 myDriver.Manage().Timeouts().ImplicitWait = new TimeSpan(0, 5, 0);
                                 TimeSpan pageLoad = myDriver.Manage().Timeouts().PageLoad;
-                                pageLoad.Add(TimeSpan.FromSeconds(300.0));
+                                myDriver.Manage().Timeouts().PageLoad = pageLoad.Add(TimeSpan.FromSeconds(300.0));
                                 FirstTime = true;
                                 continue;
                             }
@@ -298,7 +298,7 @@ namespace MeltaRix
                                 if (Versioned.IsNumeric((object)num1))
                                 {
                                     mSQL.UpdateValue("ByDate", "Days", Conversions.ToString(num1), "DoID", str, "", "", "", "");
-                                    if (Versioned.IsNumeric((object)num2))
+                                    if (Versioned.IsNumeric((object)num2) & !(num1 < 0))
                                     {
                                         double num5 = Conversion.Int((double)num2 / Math.Log10(checked((double)(num1 + 2))) * 3.0);
                                         mSQL.UpdateValue("ByDate", "Score", Conversions.ToString(num5), "DoID", str, "", "", "", "");
@@ -366,7 +366,7 @@ namespace MeltaRix
 
         public static void GoogleSearch(EdgeDriver myDriver, string SearchString)
         {
-            myDriver.Navigate().GoToUrl($"https://www.google.com/search?q=Sample+Podcast+Jane+Host+Guest+Name+YouTube");
+            myDriver.Navigate().GoToUrl($"https://www.google.com/search?q={SearchString}");
             Thread.Sleep(10000);
             HTML myHTML = new HTML(myDriver.PageSource);
             string SAnswer = myHTML.GetOneOuter("body");
@@ -491,7 +491,7 @@ namespace MeltaRix
                 Thread.Sleep(10000);
                 HTML htmL = new HTML(myDriver.PageSource);
                 string Body = htmL.GetOneOuter("body");
-                string str = "";
+                string str = "ERROR";
                 string[] strArray1 = mySearch.Split(new char[] { '+' });
                 string stringToReplace = strArray1[Information.UBound(strArray1, 1) - 2].Replace(",", "");
                 string stringToReplace2 = strArray1[Information.UBound(strArray1, 1) - 1].Replace(",", "");
@@ -510,6 +510,9 @@ namespace MeltaRix
             {
                 ProjectData.SetProjectError(ex);
                 Exception exception = ex;
+                EdgeDriver driver = (EdgeDriver)myDriver;
+                KillDriver(ref driver, "Google");
+                myDriver = (IWebDriver)driver;
                 ProjectData.ClearProjectError();
                 return mySearch;
             }
@@ -636,8 +639,10 @@ namespace MeltaRix
                                 url = "https://anchor.fm/dashboard/episode/" + Conversions.ToString(objArray[0]);
                                 myDriver.Navigate().GoToUrl(url);
                                 HtmlNode htmlNode1;
+                                ClickTime = 0;
                                 while (true)
                                 {
+                                    Thread.Sleep(1000);
                                     htmL = new HTML(myDriver.PageSource);
                                     htmlNode1 = htmL.GetNodeContaining("body", "css-qf46r9", "class", "css-qf46r9");
                                     if (htmlNode1 != null || ClickTime >= 60)

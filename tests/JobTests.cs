@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using MeltaRix;
 using OpenQA.Selenium;
@@ -23,6 +25,27 @@ public class JobTests
     {
         Module1.LookForYVideo(Module1.mSQL.GetDataTable("ByDate", "Date", "DESC", "", "", "", "", "", "", "", ""));
         Assert.Equal("https://youtu.be/lovelace42", Value("e2a1b3c", "YouTube"));
+        // An episode of late last year is past too, though its day of the year is later than today's.
+        Module1.mSQL.UpdateValue("ByDate", "YouTube", "https://www.google.com/search?q=Sample+Podcast+Jane+Host+Ada+Lovelace+YouTube", "DoID", "e2a1b3c", "", "", "", "");
+        Module1.mSQL.UpdateValue("ByDate", "Date", DateTime.Today.AddYears(-1).AddDays(1).ToString("yyyy-MM-dd"), "DoID", "e2a1b3c", "", "", "", "");
+        Module1.LookForYVideo(Module1.mSQL.GetDataTable("ByDate", "", "ASC", "DoID", "e2a1b3c", "", "", "", "", "", ""));
+        Assert.Equal("https://youtu.be/lovelace42", Value("e2a1b3c", "YouTube"));
+    }
+
+    [Fact]
+    public void LookForYVideoKeepsTheSearchWhereItFindsNoHitAndClosesItsBrowser()
+    {
+        // The search page doesn't name the guest: no hit, so the search stays.
+        string search = "https://www.google.com/search?q=Sample+Podcast+Jane+Host+Alan+Turing+YouTube";
+        Module1.mSQL.UpdateValue("ByDate", "YouTube", search, "DoID", "e5d4c3b", "", "", "", "");
+        Module1.LookForYVideo(Module1.mSQL.GetDataTable("ByDate", "", "ASC", "DoID", "e5d4c3b", "", "", "", "", "", ""));
+        Assert.Equal(search, Value("e5d4c3b", "YouTube"));
+        // A search of fewer than three words fails; its browser is closed all the same.
+        Func<int> drivers = () => Process.GetProcessesByName("mono-sgen").Count(process => File.ReadAllText("/proc/" + process.Id + "/cmdline").Contains("MicrosoftWebDriver"));
+        int before = drivers();
+        Module1.mSQL.UpdateValue("ByDate", "YouTube", "https://www.google.com/search?q=Turing", "DoID", "e5d4c3b", "", "", "", "");
+        Module1.LookForYVideo(Module1.mSQL.GetDataTable("ByDate", "", "ASC", "DoID", "e5d4c3b", "", "", "", "", "", ""));
+        Assert.Equal(before, drivers());
     }
 
     [Fact]
