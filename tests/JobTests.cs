@@ -20,15 +20,25 @@ public class JobTests
         return Module1.mSQL.GetValue("ByDate", column, "DoID", doID);
     }
 
+    private static void Set(string doID, string column, string value)
+    {
+        Module1.mSQL.UpdateValue("ByDate", column, value, "DoID", doID, "", "", "", "");
+    }
+
+    private static DataTable Episode(string doID)
+    {
+        return Module1.mSQL.GetDataTable("ByDate", "", "ASC", "DoID", doID, "", "", "", "", "", "");
+    }
+
     [Fact]
     public void LookForYVideoStoresTheFirstHitAsAYoutuBeLink()
     {
         Module1.LookForYVideo(Module1.mSQL.GetDataTable("ByDate", "Date", "DESC", "", "", "", "", "", "", "", ""));
         Assert.Equal("https://youtu.be/lovelace42", Value("e2a1b3c", "YouTube"));
         // An episode of late last year is past too, though its day of the year is later than today's.
-        Module1.mSQL.UpdateValue("ByDate", "YouTube", "https://www.google.com/search?q=Sample+Podcast+Jane+Host+Ada+Lovelace+YouTube", "DoID", "e2a1b3c", "", "", "", "");
-        Module1.mSQL.UpdateValue("ByDate", "Date", DateTime.Today.AddYears(-1).AddDays(1).ToString("yyyy-MM-dd"), "DoID", "e2a1b3c", "", "", "", "");
-        Module1.LookForYVideo(Module1.mSQL.GetDataTable("ByDate", "", "ASC", "DoID", "e2a1b3c", "", "", "", "", "", ""));
+        Set("e2a1b3c", "YouTube", "https://www.google.com/search?q=Sample+Podcast+Jane+Host+Ada+Lovelace+YouTube");
+        Set("e2a1b3c", "Date", DateTime.Today.AddYears(-1).AddDays(1).ToString("yyyy-MM-dd"));
+        Module1.LookForYVideo(Episode("e2a1b3c"));
         Assert.Equal("https://youtu.be/lovelace42", Value("e2a1b3c", "YouTube"));
     }
 
@@ -37,14 +47,14 @@ public class JobTests
     {
         // The search page doesn't name the guest: no hit, so the search stays.
         string search = "https://www.google.com/search?q=Sample+Podcast+Jane+Host+Alan+Turing+YouTube";
-        Module1.mSQL.UpdateValue("ByDate", "YouTube", search, "DoID", "e5d4c3b", "", "", "", "");
-        Module1.LookForYVideo(Module1.mSQL.GetDataTable("ByDate", "", "ASC", "DoID", "e5d4c3b", "", "", "", "", "", ""));
+        Set("e5d4c3b", "YouTube", search);
+        Module1.LookForYVideo(Episode("e5d4c3b"));
         Assert.Equal(search, Value("e5d4c3b", "YouTube"));
         // A search of fewer than three words fails; its browser is closed all the same.
         Func<int> drivers = () => Process.GetProcessesByName("mono-sgen").Count(process => File.ReadAllText("/proc/" + process.Id + "/cmdline").Contains("MicrosoftWebDriver"));
         int before = drivers();
-        Module1.mSQL.UpdateValue("ByDate", "YouTube", "https://www.google.com/search?q=Turing", "DoID", "e5d4c3b", "", "", "", "");
-        Module1.LookForYVideo(Module1.mSQL.GetDataTable("ByDate", "", "ASC", "DoID", "e5d4c3b", "", "", "", "", "", ""));
+        Set("e5d4c3b", "YouTube", "https://www.google.com/search?q=Turing");
+        Module1.LookForYVideo(Episode("e5d4c3b"));
         Assert.Equal(before, drivers());
     }
 
@@ -60,7 +70,7 @@ public class JobTests
     [Fact]
     public void UpdateStoresThePlaysAndScoreAndLeavesARecentOneAlone()
     {
-        Module1.mSQL.UpdateValue("ByDate", "Updated", DateTime.Now.AddMinutes(-290).ToString(), "DoID", "e5d4c3b", "", "", "", "");
+        Set("e5d4c3b", "Updated", DateTime.Now.AddMinutes(-290).ToString());
         IWebDriver driver = Module1.SetDriver();
         try { Assert.False(Module1.Update(ref driver, 0)); } finally { driver.Quit(); }
         Assert.Equal(new object[] { 1234, 1, 7759 }, new[] { "R", "Days", "Score" }.Select(column => Value("e2a1b3c", column)));
