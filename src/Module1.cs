@@ -61,10 +61,7 @@ namespace MeltaRix
             }
             catch (Exception ex)
             {
-                ProjectData.SetProjectError(ex);
-                Exception exception = ex;
-                Console.WriteLine(":::::::::::::::::::: ERROR in Main " + exception.ToString() + " " + DateAndTime.Now.ToLongTimeString());
-                ProjectData.ClearProjectError();
+                Console.WriteLine(":::::::::::::::::::: ERROR in Main " + ex.ToString() + " " + DateAndTime.Now.ToLongTimeString());
             }
             finally
             {
@@ -116,12 +113,9 @@ namespace MeltaRix
             }
             catch (Exception ex)
             {
-                ProjectData.SetProjectError(ex);
-                Exception exception = ex;
                 Console.BackgroundColor = ConsoleColor.DarkRed;
-                Console.WriteLine(exception.ToString());
+                Console.WriteLine(ex.ToString());
                 Console.BackgroundColor = ConsoleColor.Black;
-                ProjectData.ClearProjectError();
             }
         }
 
@@ -164,12 +158,9 @@ namespace MeltaRix
             }
             catch (Exception ex)
             {
-                ProjectData.SetProjectError(ex);
-                Exception exception = ex;
                 Console.BackgroundColor = ConsoleColor.DarkRed;
-                Console.WriteLine(":::::::::::::::::::: Error in Podcast at " + DateAndTime.Now.ToLongTimeString() + " " + exception.ToString() + "::::::::::::::");
+                Console.WriteLine(":::::::::::::::::::: Error in Podcast at " + DateAndTime.Now.ToLongTimeString() + " " + ex.ToString() + "::::::::::::::");
                 Console.BackgroundColor = ConsoleColor.Black;
-                ProjectData.ClearProjectError();
             }
             finally
             {
@@ -193,11 +184,8 @@ namespace MeltaRix
                 ((RemoteWebDriver)myDriver).Quit();
                 ((IDisposable)((RemoteWebDriver)myDriver)).Dispose();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ProjectData.SetProjectError(ex);
-                Exception exception = ex;
-                ProjectData.ClearProjectError();
             }
         }
 
@@ -326,12 +314,9 @@ namespace MeltaRix
             }
             catch (Exception ex)
             {
-                ProjectData.SetProjectError(ex);
-                Exception exception = ex;
                 Console.BackgroundColor = ConsoleColor.DarkRed;
-                Console.WriteLine(exception.ToString());
+                Console.WriteLine(ex.ToString());
                 Console.BackgroundColor = ConsoleColor.Black;
-                ProjectData.ClearProjectError();
             }
             return FirstTime;
         }
@@ -354,12 +339,9 @@ namespace MeltaRix
                 }
                 flag = true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ProjectData.SetProjectError(ex);
-                Exception exception = ex;
                 flag = false;
-                ProjectData.ClearProjectError();
             }
             return flag;
         }
@@ -399,10 +381,7 @@ namespace MeltaRix
             }
             catch (Exception ex)
             {
-                ProjectData.SetProjectError(ex);
-                Exception exception = ex;
-                Console.WriteLine(exception.ToString());
-                ProjectData.ClearProjectError();
+                Console.WriteLine(ex.ToString());
             }
         }
 
@@ -506,14 +485,11 @@ namespace MeltaRix
                 myDriver = (IWebDriver)driver;
                 return "https://www.youtube.com/watch" + str;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                ProjectData.SetProjectError(ex);
-                Exception exception = ex;
                 EdgeDriver driver = (EdgeDriver)myDriver;
                 KillDriver(ref driver, "Google");
                 myDriver = (IWebDriver)driver;
-                ProjectData.ClearProjectError();
                 return mySearch;
             }
         }
@@ -682,12 +658,9 @@ namespace MeltaRix
             }
             catch (Exception ex)
             {
-                ProjectData.SetProjectError(ex);
-                Exception exception = ex;
                 Console.BackgroundColor = ConsoleColor.DarkRed;
-                Console.WriteLine(exception.ToString());
+                Console.WriteLine(ex.ToString());
                 Console.BackgroundColor = ConsoleColor.Black;
-                ProjectData.ClearProjectError();
             }
         }
 
@@ -746,21 +719,15 @@ namespace MeltaRix
                     }
                     catch (Exception ex)
                     {
-                        ProjectData.SetProjectError(ex);
-                        Exception exception = ex;
-                        Console.WriteLine(":::::" + exception.ToString());
-                        ProjectData.ClearProjectError();
+                        Console.WriteLine(":::::" + ex.ToString());
                     }
                 }
             }
             catch (Exception ex)
             {
-                ProjectData.SetProjectError(ex);
-                Exception exception = ex;
                 Console.BackgroundColor = ConsoleColor.DarkRed;
-                Console.WriteLine(exception.ToString());
+                Console.WriteLine(ex.ToString());
                 Console.BackgroundColor = ConsoleColor.Black;
-                ProjectData.ClearProjectError();
             }
         }
 
