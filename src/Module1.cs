@@ -3,7 +3,6 @@ using System.Data;
 using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -12,10 +11,7 @@ using Microsoft.VisualBasic.CompilerServices;
 using DoHTML;
 using HtmlAgilityPack;
 using OpenQA.Selenium;
-using OpenQA.Selenium.Chrome;
 using OpenQA.Selenium.Edge;
-using OpenQA.Selenium.IE;
-using OpenQA.Selenium.Remote;
 
 namespace MeltaRix
 {
@@ -40,12 +36,12 @@ namespace MeltaRix
                 while (true)
                 {
                     YList = mSQL.GetDataTable("ByDate", "Date", "DESC", "", "", "", "", "", "", "", "");
-                    if (Information.IsDBNull(RuntimeHelpers.GetObjectValue(YList)))
-                        YList = (DataTable)null;
+                    if (Information.IsDBNull(YList))
+                        YList = null;
                     if (YList != null)
                     {
                         if (YList.Rows.Count == 0)
-                            YList = (DataTable)null;
+                            YList = null;
                     }
                     if (YList != null)
                         break;
@@ -53,8 +49,8 @@ namespace MeltaRix
                     Console.WriteLine("Could not get ByDate. Trying again");
                 }
                 string Computer = Strings.Trim(My.MyProject.Computer.Name).Replace("Do", "").Replace("do", "").Replace("DO", "");
-                if (!Versioned.IsNumeric((object)Computer))
-                    Computer = Conversions.ToString(80);
+                if (!Versioned.IsNumeric(Computer))
+                    Computer = "80";
                 Console.WriteLine("Operating on Computer " + Computer);
                 if (Conversions.ToDouble(Computer) == 10.0)
                     Podcast(YList, 5, 300);
@@ -79,10 +75,10 @@ namespace MeltaRix
                     string url = Conversions.ToString(YList.Rows[index]["YouTube"]);
                     if (!Strings.LCase(url).Contains("https://youtu.be/"))
                     {
-                        object obj = RuntimeHelpers.GetObjectValue(YList.Rows[index]["Date"]);
+                        object obj = YList.Rows[index]["Date"];
                         if (Conversions.ToDate(obj).Date < DateAndTime.Today)
                         {
-                            IWebDriver webDriver = (IWebDriver)new EdgeDriver();
+                            IWebDriver webDriver = new EdgeDriver();
                             string first = GetAddressOfFirstHitonGoogle(ref webDriver, url);
                             if (first.Contains("watch"))
                             {
@@ -121,7 +117,7 @@ namespace MeltaRix
 
         public static void Podcast(DataTable YList, int Wait, int Sleep)
         {
-            EdgeDriver myDriver = (EdgeDriver)null;
+            EdgeDriver myDriver = null;
             while (true)
             try
             {
@@ -133,13 +129,13 @@ namespace MeltaRix
                 Console.BackgroundColor = ConsoleColor.DarkBlue;
                 Console.WriteLine(":::::::::::::::::::: Starting to updating downloads at " + DateAndTime.Now.ToLongTimeString() + " ::::::::::::::");
                 Console.BackgroundColor = ConsoleColor.Black;
-                IWebDriver driver1 = (IWebDriver)myDriver;
+                IWebDriver driver1 = myDriver;
                 UpDateDownload(ref driver1);
                 myDriver = (EdgeDriver)driver1;
                 Console.BackgroundColor = ConsoleColor.DarkBlue;
                 Console.WriteLine(":::::::::::::::::::: Starting to update podcasts at " + DateAndTime.Now.ToLongTimeString() + " ::::::::::::::");
                 Console.BackgroundColor = ConsoleColor.Black;
-                IWebDriver driver2 = (IWebDriver)myDriver;
+                IWebDriver driver2 = myDriver;
                 bool FirstTime = Update(ref driver2, 0);
                 myDriver = (EdgeDriver)driver2;
                 Console.BackgroundColor = ConsoleColor.DarkBlue;
@@ -147,14 +143,14 @@ namespace MeltaRix
                 Console.BackgroundColor = ConsoleColor.Black;
                 if (DateAndTime.Now.Hour > 16 & DateAndTime.Now.Hour < 22)
                 {
-                    IWebDriver driver3 = (IWebDriver)myDriver;
+                    IWebDriver driver3 = myDriver;
                     GetNewEpisodes(ref driver3, FirstTime);
                     myDriver = (EdgeDriver)driver3;
                 }
                 Console.BackgroundColor = ConsoleColor.DarkBlue;
                 Console.WriteLine(":::::::::::::::::::: Waiting Podcast for " + Conversions.ToString(Wait) + " minutes ::");
                 Console.BackgroundColor = ConsoleColor.Black;
-                Thread.Sleep(checked((int)Math.Round(checked((double)myRandom.NextDouble() * (double)Wait * 60.0 * 1000.0))));
+                Thread.Sleep(checked((int)Math.Round(myRandom.NextDouble() * Wait * 60.0 * 1000.0)));
             }
             catch (Exception ex)
             {
@@ -165,7 +161,7 @@ namespace MeltaRix
             finally
             {
                 KillDriver(ref myDriver, "Podcast");
-                double Minutes = Conversion.Int(Math.Max(5.0, (double)myRandom.NextDouble() * (double)Sleep));
+                double Minutes = Conversion.Int(Math.Max(5.0, myRandom.NextDouble() * Sleep));
                 Console.BackgroundColor = ConsoleColor.DarkBlue;
                 Console.WriteLine(":::::::::::::::::::: Sleeping Podcast for " + Conversions.ToString(Minutes) + " minutes ::");
                 Console.BackgroundColor = ConsoleColor.Black;
@@ -180,9 +176,9 @@ namespace MeltaRix
                 Console.BackgroundColor = ConsoleColor.DarkBlue;
                 Console.WriteLine(":::::::::::::::::::: Closing " + whichone + " at " + DateAndTime.Now.ToLongTimeString() + " ::");
                 Console.BackgroundColor = ConsoleColor.Black;
-                ((RemoteWebDriver)myDriver).Close();
-                ((RemoteWebDriver)myDriver).Quit();
-                ((IDisposable)((RemoteWebDriver)myDriver)).Dispose();
+                myDriver.Close();
+                myDriver.Quit();
+                myDriver.Dispose();
             }
             catch (Exception)
             {
@@ -191,7 +187,7 @@ namespace MeltaRix
 
         public static EdgeDriver SetDriver()
         {
-            IWebDriver webDriver = (IWebDriver) new EdgeDriver();
+            IWebDriver webDriver = new EdgeDriver();
             webDriver.Manage().Timeouts().ImplicitWait = new TimeSpan(0, 5, 0);
             webDriver.Manage().Timeouts().PageLoad = webDriver.Manage().Timeouts().PageLoad.Add(TimeSpan.FromSeconds(300.0));
             return (EdgeDriver)webDriver;
@@ -207,13 +203,13 @@ namespace MeltaRix
                 int num2 = 0;
                 string str = "";
                 int num3 = start;
-                int endIndex = checked(dataTable.Rows.Count - 1);
+                int endIndex = dataTable.Rows.Count - 1;
                 for (int rowIndex = num3; rowIndex <= endIndex; ++rowIndex)
                 {
                     str = Strings.Trim(Conversions.ToString(dataTable.Rows[rowIndex]["DoID"]));
                     bool flag = true;
-                    object objectValue = RuntimeHelpers.GetObjectValue(mSQL.GetValue("ByDate", "Updated", "DoID", str));
-                    if (!Information.IsDBNull(RuntimeHelpers.GetObjectValue(objectValue)))
+                    object objectValue = mSQL.GetValue("ByDate", "Updated", "DoID", str);
+                    if (!Information.IsDBNull(objectValue))
                     {
                         DateTime now = DateTime.Parse(Conversions.ToString(DateAndTime.Now));
                         TimeSpan timeSpan = now.Subtract(DateTime.Parse(Conversions.ToString(objectValue)));
@@ -226,14 +222,14 @@ namespace MeltaRix
                         string url = "https://anchor.fm/dashboard/episode/" + str;
                          EdgeDriver driver = (EdgeDriver)myDriver; 
                          bool LoggedIn = Login(url, ref driver, FirstTime);
-                         myDriver = (IWebDriver)driver;
+                         myDriver = driver;
                          if (LoggedIn)
                         {
                             driver = (EdgeDriver)myDriver; 
                             int Result = GetResult(ref driver);
-                           myDriver = (IWebDriver)driver; 
+                           myDriver = driver; 
                            num2 = Result;
-                            if (!Versioned.IsNumeric((object)num2))
+                            if (!Versioned.IsNumeric(num2))
                                 num2 = 0;
                             if (num2 > 0)
                             {
@@ -244,10 +240,10 @@ namespace MeltaRix
                             {
                                 myDriver.Close();
                                 myDriver.Quit();
-                                ((IDisposable)myDriver).Dispose();
+                                myDriver.Dispose();
                                 Console.WriteLine(str + " Abandoning >>>>>>>>");
                                 Thread.Sleep(5000);
-                                myDriver = (IWebDriver)new EdgeDriver();
+                                myDriver = new EdgeDriver();
                                 myDriver.Manage().Timeouts().ImplicitWait = new TimeSpan(0, 5, 0);
                                 TimeSpan pageLoad = myDriver.Manage().Timeouts().PageLoad;
                                 myDriver.Manage().Timeouts().PageLoad = pageLoad.Add(TimeSpan.FromSeconds(300.0));
@@ -262,7 +258,7 @@ namespace MeltaRix
                                 mSQL.UpdateValue("ByDate", "Days", Conversions.ToString(num1), "DoID", str, "", "", "", "");
                                 if (num2 > 0)
                                 {
-                                    double num4 = Conversion.Int((double)num2 / Math.Log10(checked((double)(num1 + 2))) * 3.0);
+                                    double num4 = Conversion.Int(num2 / Math.Log10(num1 + 2) * 3.0);
                                     mSQL.UpdateValue("ByDate", "Score", Conversions.ToString(num4), "DoID", str, "", "", "", "");
                                     mSQL.UpdateValue("ByDate", "Updated", Conversions.ToString(DateAndTime.Now), "DoID", str, "", "", "", "");
                                     Console.BackgroundColor = ConsoleColor.DarkBlue;
@@ -276,24 +272,24 @@ namespace MeltaRix
                                 TimeSpan timeSpan2 = DateAndTime.Now - Conversions.ToDate(dataTable.Rows[rowIndex]["Date"]);
                                 num1 = checked((int)Conversion.Int(timeSpan2.TotalDays));
                                 num2 = Conversions.ToInteger(mSQL.GetValue("ByDate", "R", "DoID", str));
-                                object obj1 = RuntimeHelpers.GetObjectValue(dataTable.Rows[rowIndex]["Date"]);
-                                if (Information.IsDBNull(RuntimeHelpers.GetObjectValue(num1)))
+                                object obj1 = dataTable.Rows[rowIndex]["Date"];
+                                if (Information.IsDBNull(num1))
                                     num1 = Conversions.ToInteger("");
-                                if (Information.IsDBNull(RuntimeHelpers.GetObjectValue(num2)))
+                                if (Information.IsDBNull(num2))
                                     num2 = Conversions.ToInteger("");
-                                if (Information.IsDBNull(RuntimeHelpers.GetObjectValue(obj1)))
-                                    obj1 = (object)"";
-                                if (Versioned.IsNumeric((object)num1))
+                                if (Information.IsDBNull(obj1))
+                                    obj1 = "";
+                                if (Versioned.IsNumeric(num1))
                                 {
                                     mSQL.UpdateValue("ByDate", "Days", Conversions.ToString(num1), "DoID", str, "", "", "", "");
-                                    if (Versioned.IsNumeric((object)num2) & !(num1 < 0))
+                                    if (Versioned.IsNumeric(num2) & !(num1 < 0))
                                     {
-                                        double num5 = Conversion.Int((double)num2 / Math.Log10(checked((double)(num1 + 2))) * 3.0);
+                                        double num5 = Conversion.Int(num2 / Math.Log10(num1 + 2) * 3.0);
                                         mSQL.UpdateValue("ByDate", "Score", Conversions.ToString(num5), "DoID", str, "", "", "", "");
                                     }
                                 }
                                 Console.BackgroundColor = ConsoleColor.DarkBlue;
-                                Console.WriteLine(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject((object)(str + " " + Conversions.ToString((object)num2) + " " + Conversions.ToString((object)num1) + " "), obj1), (object)" "), (object)DateAndTime.Now.ToLongDateString()), (object)" ??????????????? "));
+                                Console.WriteLine(str + " " + Conversions.ToString(num2) + " " + Conversions.ToString(num1) + " " + Conversions.ToString(obj1) + " " + DateAndTime.Now.ToLongDateString() + " ??????????????? ");
                                 Console.BackgroundColor = ConsoleColor.Black;
                             }
                         }
@@ -329,13 +325,13 @@ namespace MeltaRix
                 mydriver.Navigate().GoToUrl(url);
                 if (FirstTime)
                 {
-                    IWebElement webElement1 = ((RemoteWebDriver)mydriver).FindElement(By.XPath("//input[contains(@id, 'email')]"));
-                    IWebElement webElement2 = ((RemoteWebDriver)mydriver).FindElement(By.XPath("//input[contains(@id, 'password')]"));
+                    IWebElement webElement1 = mydriver.FindElement(By.XPath("//input[contains(@id, 'email')]"));
+                    IWebElement webElement2 = mydriver.FindElement(By.XPath("//input[contains(@id, 'password')]"));
                     webElement1.Clear();
                     webElement1.SendKeys("host@mail.example");
                     webElement2.Clear();
                     webElement2.SendKeys("PASSWORD_PLACEHOLDER");
-                    ((RemoteWebDriver)mydriver).FindElement(By.XPath("//button[contains(@type, 'submit')]")).Submit();
+                    mydriver.FindElement(By.XPath("//button[contains(@type, 'submit')]")).Submit();
                 }
                 flag = true;
             }
@@ -371,13 +367,13 @@ namespace MeltaRix
             try
             {
                 mydriver.Navigate().GoToUrl(url);
-                IWebElement webElement1 = ((RemoteWebDriver)mydriver).FindElement(By.XPath("//input[contains(@id, 'emailInput')]"));
-                IWebElement webElement2 = ((RemoteWebDriver)mydriver).FindElement(By.XPath("//input[contains(@id, 'txtPasswword')]"));
+                IWebElement webElement1 = mydriver.FindElement(By.XPath("//input[contains(@id, 'emailInput')]"));
+                IWebElement webElement2 = mydriver.FindElement(By.XPath("//input[contains(@id, 'txtPasswword')]"));
                 webElement1.Clear();
                 webElement1.SendKeys(user);
                 webElement2.Clear();
                 webElement2.SendKeys(pass);
-                ((RemoteWebDriver)mydriver).FindElement(By.XPath("//button[contains(@type, 'submit')]")).Submit();
+                mydriver.FindElement(By.XPath("//button[contains(@type, 'submit')]")).Submit();
             }
             catch (Exception ex)
             {
@@ -395,15 +391,15 @@ namespace MeltaRix
                 s = "";
                 string str1 = myDriver.PageSource;
                 string str2 = Regex.Split(str1, " Total number of plays")[0];
-                int num = checked(str2.Length - 1);
+                int num = str2.Length - 1;
                 for (int startIndex = num; startIndex >= 0; startIndex += -1)
                 {
-                    if (Versioned.IsNumeric((object)str2.ElementAt(startIndex)))
+                    if (Versioned.IsNumeric(str2.ElementAt(startIndex)))
                         s += Conversions.ToString(str2.ElementAt(startIndex));
                     else
                         break;
                 }
-                if (Versioned.IsNumeric((object)s))
+                if (Versioned.IsNumeric(s))
                     break;
                 else if (tries < 60)
                 {
@@ -412,7 +408,7 @@ namespace MeltaRix
                 }
                 else
                 {
-                    s = Conversions.ToString(0);
+                    s = "0";
                     break;
                 }
             }
@@ -451,7 +447,7 @@ namespace MeltaRix
             Thread.Sleep(10000);
             HTML htmL = new HTML(myDriver.PageSource);
             HtmlNode[] nodesContaining = htmL.GetNodesContaining("body", "D9uPgd", "jsname", "ma59G");
-            int num = checked(nodesContaining.Count() - 1);
+            int num = nodesContaining.Count() - 1;
             for (int index = 0; index <= num; ++index)
             {
                 HTML htmlHtml = htmL;
@@ -482,14 +478,14 @@ namespace MeltaRix
                 }
                 EdgeDriver driver = (EdgeDriver)myDriver;
                 KillDriver(ref driver, "Google");
-                myDriver = (IWebDriver)driver;
+                myDriver = driver;
                 return "https://www.youtube.com/watch" + str;
             }
             catch (Exception)
             {
                 EdgeDriver driver = (EdgeDriver)myDriver;
                 KillDriver(ref driver, "Google");
-                myDriver = (IWebDriver)driver;
+                myDriver = driver;
                 return mySearch;
             }
         }
@@ -500,7 +496,7 @@ namespace MeltaRix
             string url2 = url1;
             EdgeDriver driver = (EdgeDriver)myDriver;
             Login(url2, ref driver, "host@mail.example", "PASSWORD_PLACEHOLDER", "");
-            myDriver = (IWebDriver)driver;
+            myDriver = driver;
             HTML htmL = new HTML(myDriver.PageSource);
             string Body = htmL.GetOneOuter("body");
             return Body;
@@ -527,7 +523,7 @@ namespace MeltaRix
                     string url1 = url;
                     EdgeDriver driver = (EdgeDriver)myDriver;
                     Login(url1, ref driver, true);
-                    myDriver = (IWebDriver)driver; 
+                    myDriver = driver; 
                 }
                 else
                     myDriver.Navigate().GoToUrl(url);
@@ -547,7 +543,7 @@ namespace MeltaRix
                 }
                 HtmlNode[] children = htmL.GetChildNodes(htmlNode);
                 string[] strArray1 = new string[1];
-                int endIndex = checked((int)children.Length - 1);
+                int endIndex = children.Length - 1;
                 for (int index = 0; index <= endIndex; ++index)
                 {
                     string html1 = children[index].OuterHtml;
@@ -563,13 +559,13 @@ namespace MeltaRix
                         if (!s1.Contains("ERROR"))
                         {
                             strArray1[Information.UBound(strArray1, 1)] = s1;
-                            strArray1 = (string[])Utils.CopyArray((Array)strArray1, (Array)new string[checked((int)strArray1.Length + 1)]);
+                            strArray1 = (string[])Utils.CopyArray(strArray1, new string[strArray1.Length + 1]);
                         }
                     }
                 }
                 if (Information.UBound(strArray1, 1) > 0)
                 {
-                    strArray1 = (string[])Utils.CopyArray((Array)strArray1, (Array)new string[checked(Information.UBound(strArray1, 1) - 1 + 1)]);
+                    strArray1 = (string[])Utils.CopyArray(strArray1, new string[Information.UBound(strArray1, 1)]);
                     int endIndex2 = Information.UBound(strArray1, 1);
                     for (int index = 0; index <= endIndex2; ++index)
                     {
@@ -578,19 +574,19 @@ namespace MeltaRix
                         if (dataTable != null)
                         {
                             if (dataTable.Rows.Count == 0)
-                                dataTable = (DataTable)null;
+                                dataTable = null;
                         }
                         if (dataTable == null)
                         {
                             object[] objArray = new object[14]
                             {
-                                (object) strArray2[0],
-                                (object) strArray2[1],
+                                strArray2[0],
+                                strArray2[1],
                                 null,
-                                (object) 2,
-                                (object) Conversions.ToDate(DateAndTime.Now.ToShortDateString()),
-                                (object) 2,
-                                (object) 250,
+                                2,
+                                Conversions.ToDate(DateAndTime.Now.ToShortDateString()),
+                                2,
+                                250,
                                 null,
                                 null,
                                 null,
@@ -599,19 +595,19 @@ namespace MeltaRix
                                 null,
                                 null
                             };
-                            object objectValue = RuntimeHelpers.GetObjectValue(mSQL.GetValue("ByDate", "DoID", "DoID", Conversions.ToString(objArray[0])));
-                            if (Information.IsDBNull(RuntimeHelpers.GetObjectValue(objectValue)))
-                                objectValue = (object)"";
-                            objArray[2] = (object)"";
+                            object objectValue = mSQL.GetValue("ByDate", "DoID", "DoID", Conversions.ToString(objArray[0]));
+                            if (Information.IsDBNull(objectValue))
+                                objectValue = "";
+                            objArray[2] = "";
                             if (Operators.CompareString(Strings.Trim(Conversions.ToString(objectValue)), Strings.Trim(Conversions.ToString(objArray[0])), false) != 0)
                             {
                                 string title = Strings.LCase(Conversions.ToString(objArray[1]));
                                 if (title.Contains("philosophy") | title.Contains("economics"))
-                                    objArray[2] = (object)"Social";
+                                    objArray[2] = "Social";
                                 else if (title.Contains("neuro") | title.Contains("bioengineering") | title.Contains("therapeutic"))
-                                    objArray[2] = (object)"Life";
+                                    objArray[2] = "Life";
                                 else if (title.Contains("physics") | title.Contains("computer") | title.Contains("engineering"))
-                                    objArray[2] = (object)"Physical";
+                                    objArray[2] = "Physical";
                                 url = "https://anchor.fm/dashboard/episode/" + Conversions.ToString(objArray[0]);
                                 myDriver.Navigate().GoToUrl(url);
                                 HtmlNode htmlNode1;
@@ -628,27 +624,27 @@ namespace MeltaRix
                                 }
                                 string s1 = htmlNode1.OuterHtml;
                                 string stringInBetween2 = htmL.GetStringInBetween(ref s1, "><div><p>", "</p>");
-                                objArray[11] = (object)DateAndTime.Now.AddHours(-8.0);
-                                objArray[12] = (object)GetAnchor(ref myDriver);
-                                objArray[7] = (object)stringInBetween2;
+                                objArray[11] = DateAndTime.Now.AddHours(-8.0);
+                                objArray[12] = GetAnchor(ref myDriver);
+                                objArray[7] = stringInBetween2;
                                 if (Operators.CompareString(Conversions.ToString(objArray[2]), "", false) == 0)
                                 {
                                     string description = Strings.LCase(Conversions.ToString(objArray[7]));
                                     if (description.Contains("philosophy") | description.Contains("economics"))
-                                        objArray[2] = (object)"Social";
+                                        objArray[2] = "Social";
                                     else if (description.Contains("neuro") | description.Contains("bioengineering") | description.Contains("therapeutic"))
-                                        objArray[2] = (object)"Life";
+                                        objArray[2] = "Life";
                                     else if (description.Contains("physics") | description.Contains("computer") | description.Contains("engineering"))
-                                        objArray[2] = (object)"Physical";
+                                        objArray[2] = "Physical";
                                 }
                                 string[] strArray3 = Conversions.ToString(objArray[1]).Split(new char[] { ' ' });
                                 if (Information.UBound(strArray3, 1) > 1)
                                 {
-                                    objArray[9] = (object)("https://www.google.com/search?q=Sample+Podcast+Jane+Host+" + strArray3[1] + "+" + strArray3[2].Replace(",", "") + "+YouTube");
-                                    objArray[8] = (object)("http://search.audioburst.com/search?q=" + strArray3[1] + "+" + strArray3[2]);
+                                    objArray[9] = "https://www.google.com/search?q=Sample+Podcast+Jane+Host+" + strArray3[1] + "+" + strArray3[2].Replace(",", "") + "+YouTube";
+                                    objArray[8] = "http://search.audioburst.com/search?q=" + strArray3[1] + "+" + strArray3[2];
                                 }
-                                objArray[10] = (object)GetSpotify(ref myDriver);
-                                objArray[13] = (object)GetGoogle(ref myDriver);
+                                objArray[10] = GetSpotify(ref myDriver);
+                                objArray[13] = GetGoogle(ref myDriver);
                                 mSQL.InsertData(objArray, "ByDate");
                             }
                         }
@@ -686,7 +682,7 @@ namespace MeltaRix
                 HtmlNode[] children = htmL.GetChildNodes(htmlNode);
                 string[] strArray1 = { "", "" };
                 Console.WriteLine("Children = " + Conversions.ToString(children.Count()));
-                int endIndex = checked((int)children.Length - 1);
+                int endIndex = children.Length - 1;
                 for (int index = 0; index <= endIndex; index += 2)
                 {
                     string String = children[index].OuterHtml;
@@ -704,12 +700,12 @@ namespace MeltaRix
                         stringInBetween2 = htmL.GetStringInBetween(ref String, "Kwyn5e;", "jscontroller");
                         strArray2 = stringInBetween2.Split(new char[] { ';' });
                         strArray1[1] = Strings.Trim(strArray2[0]);
-                        object objectValue = RuntimeHelpers.GetObjectValue(mSQL.GetLikeValue("ByDate", "DoID", "Episode", strArray1[0]));
-                        if (Strings.Len(RuntimeHelpers.GetObjectValue(objectValue)) > 1)
+                        object objectValue = mSQL.GetLikeValue("ByDate", "DoID", "Episode", strArray1[0]);
+                        if (Strings.Len(objectValue) > 1)
                         {
-                            object obj = RuntimeHelpers.GetObjectValue(mSQL.GetValue("ByDate", "Anchor", "DoID", Conversions.ToString(objectValue)));
-                            if (Information.IsDBNull(RuntimeHelpers.GetObjectValue(obj)))
-                                obj = (object)"";
+                            object obj = mSQL.GetValue("ByDate", "Anchor", "DoID", Conversions.ToString(objectValue));
+                            if (Information.IsDBNull(obj))
+                                obj = "";
                             if (Strings.Len(Conversions.ToString(obj)) > 2)
                             {
                                 mSQL.UpdateValue("ByDate", "Anchor", strArray1[1], "DoID", Conversions.ToString(objectValue), "", "", "", "");
@@ -748,12 +744,12 @@ namespace MeltaRix
         {
             int num1 = 4;
             int num2 = 64;
-            int smIndex1 = checked((int)0.0);
-            int smIndex2 = checked((int)1.0);
+            int smIndex1 = 0;
+            int smIndex2 = 1;
             int systemMetrics1 = GetSystemMetrics(smIndex1);
             int systemMetrics2 = GetSystemMetrics(smIndex2);
-            double num3 = (double)checked(systemMetrics1 - sz.Width) / 2.0;
-            double num4 = (double)checked(systemMetrics2 - sz.Height) / 2.0;
+            double num3 = (systemMetrics1 - sz.Width) / 2.0;
+            double num4 = (systemMetrics2 - sz.Height) / 2.0;
             double x = 950;
             double y = 10;
             int hWndInsertAfter = 0;
