@@ -202,9 +202,8 @@ namespace MeltaRix
                 int num1 = 0;
                 int num2 = 0;
                 string str = "";
-                int num3 = start;
                 int endIndex = dataTable.Rows.Count - 1;
-                for (int rowIndex = num3; rowIndex <= endIndex; ++rowIndex)
+                for (int rowIndex = start; rowIndex <= endIndex; ++rowIndex)
                 {
                     str = Strings.Trim(Conversions.ToString(dataTable.Rows[rowIndex]["DoID"]));
                     bool flag = true;
@@ -226,9 +225,8 @@ namespace MeltaRix
                          if (LoggedIn)
                         {
                             driver = (EdgeDriver)myDriver; 
-                            int Result = GetResult(ref driver);
+                            num2 = GetResult(ref driver);
                            myDriver = driver; 
-                           num2 = Result;
                             if (!Versioned.IsNumeric(num2))
                                 num2 = 0;
                             if (num2 > 0)
@@ -450,9 +448,8 @@ namespace MeltaRix
             int num = nodesContaining.Count() - 1;
             for (int index = 0; index <= num; ++index)
             {
-                HTML htmlHtml = htmL;
                 string String = nodesContaining[index].OuterHtml;
-                return htmlHtml.GetStringInBetween(ref String, "href=", " data").Replace("./", "https://podcasts.google.com/");
+                return htmL.GetStringInBetween(ref String, "href=", " data").Replace("./", "https://podcasts.google.com/");
             }
             return "None";
         }
@@ -461,8 +458,7 @@ namespace MeltaRix
         {
             try
             {
-                string url = mySearch;
-                myDriver.Navigate().GoToUrl(url);
+                myDriver.Navigate().GoToUrl(mySearch);
                 Thread.Sleep(10000);
                 HTML htmL = new HTML(myDriver.PageSource);
                 string Body = htmL.GetOneOuter("body");
@@ -492,10 +488,9 @@ namespace MeltaRix
 
         public static string GetAudioBurst(ref IWebDriver myDriver)
         {
-            string url1 = "https://creators.audioburst.com/highlights";
-            string url2 = url1;
+            string url = "https://creators.audioburst.com/highlights";
             EdgeDriver driver = (EdgeDriver)myDriver;
-            Login(url2, ref driver, "host@mail.example", "PASSWORD_PLACEHOLDER", "");
+            Login(url, ref driver, "host@mail.example", "PASSWORD_PLACEHOLDER", "");
             myDriver = driver;
             HTML htmL = new HTML(myDriver.PageSource);
             string Body = htmL.GetOneOuter("body");
@@ -520,9 +515,8 @@ namespace MeltaRix
                 int ClickTime;
                 if (FirstTime)
                 {
-                    string url1 = url;
                     EdgeDriver driver = (EdgeDriver)myDriver;
-                    Login(url1, ref driver, true);
+                    Login(url, ref driver, true);
                     myDriver = driver; 
                 }
                 else
@@ -688,9 +682,8 @@ namespace MeltaRix
                     string String = children[index].OuterHtml;
                     try
                     {
-                        HTML htmlHtml = htmL;
                         string html1 = children[index].OuterHtml;
-                        string stringInBetween1 = htmlHtml.GetStringInBetween(ref html1, "href=", " data").Replace("./", "https://podcasts.google.com/");
+                        string stringInBetween1 = htmL.GetStringInBetween(ref html1, "href=", " data").Replace("./", "https://podcasts.google.com/");
                         string stringInBetween2 = htmL.GetStringInBetween(ref String, "e3ZUqe", "</div>");
                         string[] strArray2 = stringInBetween2.Split(new char[] { '>' });
                         strArray1[0] = Strings.Trim(strArray2[1]);
