@@ -224,7 +224,6 @@ namespace MeltaRix
                          myDriver = driver;
                          if (LoggedIn)
                         {
-                            driver = (EdgeDriver)myDriver; 
                             num2 = GetResult(ref driver);
                            myDriver = driver; 
                             if (!Versioned.IsNumeric(num2))
@@ -682,8 +681,7 @@ namespace MeltaRix
                     string String = children[index].OuterHtml;
                     try
                     {
-                        string html1 = children[index].OuterHtml;
-                        string stringInBetween1 = htmL.GetStringInBetween(ref html1, "href=", " data").Replace("./", "https://podcasts.google.com/");
+                        string stringInBetween1 = htmL.GetStringInBetween(ref String, "href=", " data").Replace("./", "https://podcasts.google.com/");
                         string stringInBetween2 = htmL.GetStringInBetween(ref String, "e3ZUqe", "</div>");
                         string[] strArray2 = stringInBetween2.Split(new char[] { '>' });
                         strArray1[0] = Strings.Trim(strArray2[1]);
