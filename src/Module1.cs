@@ -418,9 +418,9 @@ namespace MeltaRix
             string url = "https://open.spotify.com/show/SHOW_ID_PLACEHOLDER";
             myDriver.Navigate().GoToUrl(url);
             Thread.Sleep(10000);
-            HTML htmL = new HTML(myDriver.PageSource);
-            string Body = htmL.GetOneOuter("body");
-            string stringInBetween = htmL.GetStringInBetween(ref Body, "/episode/", "><h4 class=");
+            HTML html = new HTML(myDriver.PageSource);
+            string Body = html.GetOneOuter("body");
+            string stringInBetween = html.GetStringInBetween(ref Body, "/episode/", "><h4 class=");
             string Spotify = "https://open.spotify.com/episode/" + stringInBetween;
             return Spotify;
         }
@@ -430,9 +430,9 @@ namespace MeltaRix
             string url = "https://anchor.fm/samplepodcast";
             myDriver.Navigate().GoToUrl(url);
             Thread.Sleep(10000);
-            HTML htmL = new HTML(myDriver.PageSource);
-            string Body = htmL.GetOneOuter("body");
-            string stringInBetween = htmL.GetStringInBetween(ref Body, "https://anchor.fm/samplepodcast/episodes/", "data-vars-outbound-link=").Replace("\"", "");
+            HTML html = new HTML(myDriver.PageSource);
+            string Body = html.GetOneOuter("body");
+            string stringInBetween = html.GetStringInBetween(ref Body, "https://anchor.fm/samplepodcast/episodes/", "data-vars-outbound-link=").Replace("\"", "");
             string Anchor = "https://anchor.fm/samplepodcast/episodes/" + Strings.Trim(stringInBetween);
             return Anchor;
         }
@@ -442,13 +442,13 @@ namespace MeltaRix
             string url = "https://podcasts.google.com/feed/FEED_ID_PLACEHOLDER==";
             myDriver.Navigate().GoToUrl(url);
             Thread.Sleep(10000);
-            HTML htmL = new HTML(myDriver.PageSource);
-            HtmlNode[] nodesContaining = htmL.GetNodesContaining("body", "D9uPgd", "jsname", "ma59G");
+            HTML html = new HTML(myDriver.PageSource);
+            HtmlNode[] nodesContaining = html.GetNodesContaining("body", "D9uPgd", "jsname", "ma59G");
             int num = nodesContaining.Count() - 1;
             for (int index = 0; index <= num; ++index)
             {
                 string String = nodesContaining[index].OuterHtml;
-                return htmL.GetStringInBetween(ref String, "href=", " data").Replace("./", "https://podcasts.google.com/");
+                return html.GetStringInBetween(ref String, "href=", " data").Replace("./", "https://podcasts.google.com/");
             }
             return "None";
         }
@@ -459,15 +459,15 @@ namespace MeltaRix
             {
                 myDriver.Navigate().GoToUrl(mySearch);
                 Thread.Sleep(10000);
-                HTML htmL = new HTML(myDriver.PageSource);
-                string Body = htmL.GetOneOuter("body");
+                HTML html = new HTML(myDriver.PageSource);
+                string Body = html.GetOneOuter("body");
                 string str = "ERROR";
                 string[] strArray1 = mySearch.Split(new char[] { '+' });
                 string stringToReplace = strArray1[Information.UBound(strArray1, 1) - 2].Replace(",", "");
                 string stringToReplace2 = strArray1[Information.UBound(strArray1, 1) - 1].Replace(",", "");
                 if (Body.Contains(stringToReplace) & Body.Contains(stringToReplace2))
                 {
-                    str = htmL.GetStringInBetween(ref Body, "https://www.youtube.com/watch?", "data-ved=");
+                    str = html.GetStringInBetween(ref Body, "https://www.youtube.com/watch?", "data-ved=");
                     string[] strArray2 = str.Split(new char[] { ' ' });
                     str = strArray2[0].Replace("\"", "");
                 }
@@ -491,8 +491,8 @@ namespace MeltaRix
             EdgeDriver driver = (EdgeDriver)myDriver;
             Login(url, ref driver, "host@mail.example", "PASSWORD_PLACEHOLDER", "");
             myDriver = driver;
-            HTML htmL = new HTML(myDriver.PageSource);
-            string Body = htmL.GetOneOuter("body");
+            HTML html = new HTML(myDriver.PageSource);
+            string Body = html.GetOneOuter("body");
             return Body;
         }
 
@@ -501,8 +501,8 @@ namespace MeltaRix
             string url = "https://www.youtube.com/playlist?list=PLAYLIST_ID_PLACEHOLDER";
             myDriver.Navigate().GoToUrl(url);
             Thread.Sleep(10000);
-            HTML htmL = new HTML(myDriver.PageSource);
-            string Body = htmL.GetOneOuter("body");
+            HTML html = new HTML(myDriver.PageSource);
+            string Body = html.GetOneOuter("body");
             return Body;
         }
 
@@ -521,20 +521,20 @@ namespace MeltaRix
                 else
                     myDriver.Navigate().GoToUrl(url);
                 ClickTime = 0;
-                HTML htmL;
+                HTML html;
                 HtmlNode htmlNode;
                 while (true)
                 {
                     myDriver.Manage().Window.Maximize();
                     Thread.Sleep(10000);
-                    htmL = new HTML(myDriver.PageSource);
-                    htmlNode = htmL.GetNodeContaining("body", "css-urc5lr", "class", "css-urc5lr");
+                    html = new HTML(myDriver.PageSource);
+                    htmlNode = html.GetNodeContaining("body", "css-urc5lr", "class", "css-urc5lr");
                     if (htmlNode != null || ClickTime >= 60)
                         break;
                     ++ClickTime;
                     
                 }
-                HtmlNode[] children = htmL.GetChildNodes(htmlNode);
+                HtmlNode[] children = html.GetChildNodes(htmlNode);
                 string[] strArray1 = new string[1];
                 int endIndex = children.Length - 1;
                 for (int index = 0; index <= endIndex; ++index)
@@ -542,10 +542,10 @@ namespace MeltaRix
                     string html1 = children[index].OuterHtml;
                     if (!Strings.LCase(html1).Contains("scheduled for"))
                     {
-                        string s1 = htmL.GetStringInBetween(ref html1, "episode-", "navigate to podcast episode:");
+                        string s1 = html.GetStringInBetween(ref html1, "episode-", "navigate to podcast episode:");
                         string[] strArray2 = s1.Split(new char[] { ' ' });
                         s1 = strArray2[0].Replace("\"", "");
-                        string stringInBetween1 = Strings.Trim(htmL.GetStringInBetween(ref html1, "navigate to podcast episode:", "</div></div><div class="));
+                        string stringInBetween1 = Strings.Trim(html.GetStringInBetween(ref html1, "navigate to podcast episode:", "</div></div><div class="));
                         string[] strArray3 = stringInBetween1.Split(new char[] { '>' });
                         string urlified = strArray3[0];
                         s1 = s1 + " DOD " + urlified;
@@ -608,15 +608,15 @@ namespace MeltaRix
                                 while (true)
                                 {
                                     Thread.Sleep(1000);
-                                    htmL = new HTML(myDriver.PageSource);
-                                    htmlNode1 = htmL.GetNodeContaining("body", "css-qf46r9", "class", "css-qf46r9");
+                                    html = new HTML(myDriver.PageSource);
+                                    htmlNode1 = html.GetNodeContaining("body", "css-qf46r9", "class", "css-qf46r9");
                                     if (htmlNode1 != null || ClickTime >= 60)
                                         break;
                                     ++ClickTime;
                                     Console.WriteLine(">" + Conversions.ToString(ClickTime));
                                 }
                                 string s1 = htmlNode1.OuterHtml;
-                                string stringInBetween2 = htmL.GetStringInBetween(ref s1, "><div><p>", "</p>");
+                                string stringInBetween2 = html.GetStringInBetween(ref s1, "><div><p>", "</p>");
                                 objArray[11] = DateAndTime.Now.AddHours(-8.0);
                                 objArray[12] = GetAnchor(ref myDriver);
                                 objArray[7] = stringInBetween2;
@@ -660,19 +660,19 @@ namespace MeltaRix
                 string url = "https://podcasts.google.com/feed/FEED_ID_PLACEHOLDER";
                 myDriver.Navigate().GoToUrl(url);
                 int num = 0;
-                HTML htmL;
+                HTML html;
                 HtmlNode htmlNode;
                 while (true)
                 {
                     Thread.Sleep(1000);
-                    htmL = new HTML(myDriver.PageSource);
-                    htmlNode = htmL.GetNodeContaining("body", "list", "jsname", "quCAxd");
+                    html = new HTML(myDriver.PageSource);
+                    htmlNode = html.GetNodeContaining("body", "list", "jsname", "quCAxd");
                     if (htmlNode != null || num >= 60)
                         break;
                     ++num;
                     Console.WriteLine(num);
                 }
-                HtmlNode[] children = htmL.GetChildNodes(htmlNode);
+                HtmlNode[] children = html.GetChildNodes(htmlNode);
                 string[] strArray1 = { "", "" };
                 Console.WriteLine("Children = " + Conversions.ToString(children.Count()));
                 int endIndex = children.Length - 1;
@@ -681,14 +681,14 @@ namespace MeltaRix
                     string String = children[index].OuterHtml;
                     try
                     {
-                        string stringInBetween1 = htmL.GetStringInBetween(ref String, "href=", " data").Replace("./", "https://podcasts.google.com/");
-                        string stringInBetween2 = htmL.GetStringInBetween(ref String, "e3ZUqe", "</div>");
+                        string stringInBetween1 = html.GetStringInBetween(ref String, "href=", " data").Replace("./", "https://podcasts.google.com/");
+                        string stringInBetween2 = html.GetStringInBetween(ref String, "e3ZUqe", "</div>");
                         string[] strArray2 = stringInBetween2.Split(new char[] { '>' });
                         strArray1[0] = Strings.Trim(strArray2[1]);
                         strArray1[0] = strArray1[0].Replace("&amp; ", "& ");
                         strArray2 = strArray1[0].Split(new char[] { ' ' });
                         strArray1[0] = strArray2[1] + " " + strArray2[2];
-                        stringInBetween2 = htmL.GetStringInBetween(ref String, "Kwyn5e;", "jscontroller");
+                        stringInBetween2 = html.GetStringInBetween(ref String, "Kwyn5e;", "jscontroller");
                         strArray2 = stringInBetween2.Split(new char[] { ';' });
                         strArray1[1] = Strings.Trim(strArray2[0]);
                         object objectValue = mSQL.GetLikeValue("ByDate", "DoID", "Episode", strArray1[0]);
