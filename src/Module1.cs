@@ -75,16 +75,16 @@ namespace MeltaRix
                     string url = Conversions.ToString(YList.Rows[index]["YouTube"]);
                     if (!Strings.LCase(url).Contains("https://youtu.be/"))
                     {
-                        object obj = YList.Rows[index]["Date"];
-                        if (Conversions.ToDate(obj).Date < DateAndTime.Today)
+                        object date = YList.Rows[index]["Date"];
+                        if (Conversions.ToDate(date).Date < DateAndTime.Today)
                         {
                             IWebDriver webDriver = new EdgeDriver();
                             string first = GetAddressOfFirstHitonGoogle(ref webDriver, url);
                             if (first.Contains("watch"))
                             {
-                                string[] strArray = first.Split(new char[] { '=' });
-                                if (Information.UBound(strArray, 1) > 0)
-                                     first = "https://youtu.be/" + strArray[1];
+                                string[] parts = first.Split(new char[] { '=' });
+                                if (Information.UBound(parts, 1) > 0)
+                                     first = "https://youtu.be/" + parts[1];
                             }
                             if (!Strings.LCase(first).Contains("error") & !Strings.LCase(first).Contains("search"))
                             {
@@ -199,38 +199,38 @@ namespace MeltaRix
             try
             {
                 DataTable dataTable = mSQL.GetDataTable("ByDate", "Date", "DESC", "", "", "", "", "", "", "", "");
-                int num1 = 0;
-                int num2 = 0;
-                string str = "";
+                int days = 0;
+                int plays = 0;
+                string doID = "";
                 int endIndex = dataTable.Rows.Count - 1;
                 for (int rowIndex = start; rowIndex <= endIndex; ++rowIndex)
                 {
-                    str = Strings.Trim(Conversions.ToString(dataTable.Rows[rowIndex]["DoID"]));
-                    bool flag = true;
-                    object objectValue = mSQL.GetValue("ByDate", "Updated", "DoID", str);
-                    if (!Information.IsDBNull(objectValue))
+                    doID = Strings.Trim(Conversions.ToString(dataTable.Rows[rowIndex]["DoID"]));
+                    bool due = true;
+                    object updated = mSQL.GetValue("ByDate", "Updated", "DoID", doID);
+                    if (!Information.IsDBNull(updated))
                     {
                         DateTime now = DateTime.Parse(Conversions.ToString(DateAndTime.Now));
-                        TimeSpan timeSpan = now.Subtract(DateTime.Parse(Conversions.ToString(objectValue)));
+                        TimeSpan timeSpan = now.Subtract(DateTime.Parse(Conversions.ToString(updated)));
                         timeSpan = timeSpan.Duration();
                         if (timeSpan.TotalMinutes < 300.0)
-                            flag = false;
+                            due = false;
                     }
-                    if (flag)
+                    if (due)
                     {
-                        string url = "https://anchor.fm/dashboard/episode/" + str;
+                        string url = "https://anchor.fm/dashboard/episode/" + doID;
                          EdgeDriver driver = (EdgeDriver)myDriver; 
                          bool LoggedIn = Login(url, ref driver, FirstTime);
                          myDriver = driver;
                          if (LoggedIn)
                         {
-                            num2 = GetResult(ref driver);
+                            plays = GetResult(ref driver);
                            myDriver = driver; 
-                            if (!Versioned.IsNumeric(num2))
-                                num2 = 0;
-                            if (num2 > 0)
+                            if (!Versioned.IsNumeric(plays))
+                                plays = 0;
+                            if (plays > 0)
                             {
-                                mSQL.UpdateValue("ByDate", "R", Conversions.ToString(num2), "DoID", str, "", "", "", "");
+                                mSQL.UpdateValue("ByDate", "R", Conversions.ToString(plays), "DoID", doID, "", "", "", "");
                                 FirstTime = false;
                             }
                             else
@@ -238,7 +238,7 @@ namespace MeltaRix
                                 myDriver.Close();
                                 myDriver.Quit();
                                 myDriver.Dispose();
-                                Console.WriteLine(str + " Abandoning >>>>>>>>");
+                                Console.WriteLine(doID + " Abandoning >>>>>>>>");
                                 Thread.Sleep(5000);
                                 myDriver = new EdgeDriver();
                                 myDriver.Manage().Timeouts().ImplicitWait = new TimeSpan(0, 5, 0);
@@ -248,59 +248,59 @@ namespace MeltaRix
                                 continue;
                             }
                             TimeSpan timeSpan1 = DateAndTime.Now - Conversions.ToDate(dataTable.Rows[rowIndex]["Date"]);
-                            num1 = checked((int)Conversion.Int(timeSpan1.TotalDays));
-                            bool flag1 = false;
-                            if (!(num1 < 0))
+                            days = checked((int)Conversion.Int(timeSpan1.TotalDays));
+                            bool scored = false;
+                            if (!(days < 0))
                             {
-                                mSQL.UpdateValue("ByDate", "Days", Conversions.ToString(num1), "DoID", str, "", "", "", "");
-                                if (num2 > 0)
+                                mSQL.UpdateValue("ByDate", "Days", Conversions.ToString(days), "DoID", doID, "", "", "", "");
+                                if (plays > 0)
                                 {
-                                    double num4 = Conversion.Int(num2 / Math.Log10(num1 + 2) * 3.0);
-                                    mSQL.UpdateValue("ByDate", "Score", Conversions.ToString(num4), "DoID", str, "", "", "", "");
-                                    mSQL.UpdateValue("ByDate", "Updated", Conversions.ToString(DateAndTime.Now), "DoID", str, "", "", "", "");
+                                    double score = Conversion.Int(plays / Math.Log10(days + 2) * 3.0);
+                                    mSQL.UpdateValue("ByDate", "Score", Conversions.ToString(score), "DoID", doID, "", "", "", "");
+                                    mSQL.UpdateValue("ByDate", "Updated", Conversions.ToString(DateAndTime.Now), "DoID", doID, "", "", "", "");
                                     Console.BackgroundColor = ConsoleColor.DarkBlue;
-                                    Console.WriteLine(str + " " + Conversions.ToString(num2) + " " + Conversions.ToString(num4) + " " + Conversions.ToString(num1) + " " + Conversions.ToString(dataTable.Rows[rowIndex]["Date"]) + " " + DateAndTime.Now.ToLongTimeString() + " ************************ ");
+                                    Console.WriteLine(doID + " " + Conversions.ToString(plays) + " " + Conversions.ToString(score) + " " + Conversions.ToString(days) + " " + Conversions.ToString(dataTable.Rows[rowIndex]["Date"]) + " " + DateAndTime.Now.ToLongTimeString() + " ************************ ");
                                     Console.BackgroundColor = ConsoleColor.Black;
-                                    flag1 = true;
+                                    scored = true;
                                 }
                             }
-                            if (!flag1)
+                            if (!scored)
                             {
                                 TimeSpan timeSpan2 = DateAndTime.Now - Conversions.ToDate(dataTable.Rows[rowIndex]["Date"]);
-                                num1 = checked((int)Conversion.Int(timeSpan2.TotalDays));
-                                num2 = Conversions.ToInteger(mSQL.GetValue("ByDate", "R", "DoID", str));
-                                object obj1 = dataTable.Rows[rowIndex]["Date"];
-                                if (Information.IsDBNull(num1))
-                                    num1 = Conversions.ToInteger("");
-                                if (Information.IsDBNull(num2))
-                                    num2 = Conversions.ToInteger("");
-                                if (Information.IsDBNull(obj1))
-                                    obj1 = "";
-                                if (Versioned.IsNumeric(num1))
+                                days = checked((int)Conversion.Int(timeSpan2.TotalDays));
+                                plays = Conversions.ToInteger(mSQL.GetValue("ByDate", "R", "DoID", doID));
+                                object date = dataTable.Rows[rowIndex]["Date"];
+                                if (Information.IsDBNull(days))
+                                    days = Conversions.ToInteger("");
+                                if (Information.IsDBNull(plays))
+                                    plays = Conversions.ToInteger("");
+                                if (Information.IsDBNull(date))
+                                    date = "";
+                                if (Versioned.IsNumeric(days))
                                 {
-                                    mSQL.UpdateValue("ByDate", "Days", Conversions.ToString(num1), "DoID", str, "", "", "", "");
-                                    if (Versioned.IsNumeric(num2) & !(num1 < 0))
+                                    mSQL.UpdateValue("ByDate", "Days", Conversions.ToString(days), "DoID", doID, "", "", "", "");
+                                    if (Versioned.IsNumeric(plays) & !(days < 0))
                                     {
-                                        double num5 = Conversion.Int(num2 / Math.Log10(num1 + 2) * 3.0);
-                                        mSQL.UpdateValue("ByDate", "Score", Conversions.ToString(num5), "DoID", str, "", "", "", "");
+                                        double score = Conversion.Int(plays / Math.Log10(days + 2) * 3.0);
+                                        mSQL.UpdateValue("ByDate", "Score", Conversions.ToString(score), "DoID", doID, "", "", "", "");
                                     }
                                 }
                                 Console.BackgroundColor = ConsoleColor.DarkBlue;
-                                Console.WriteLine(str + " " + Conversions.ToString(num2) + " " + Conversions.ToString(num1) + " " + Conversions.ToString(obj1) + " " + DateAndTime.Now.ToLongDateString() + " ??????????????? ");
+                                Console.WriteLine(doID + " " + Conversions.ToString(plays) + " " + Conversions.ToString(days) + " " + Conversions.ToString(date) + " " + DateAndTime.Now.ToLongDateString() + " ??????????????? ");
                                 Console.BackgroundColor = ConsoleColor.Black;
                             }
                         }
                         else
                         {
                             Console.BackgroundColor = ConsoleColor.DarkRed;
-                            Console.WriteLine(str + " Error Login >>>>>>>>");
+                            Console.WriteLine(doID + " Error Login >>>>>>>>");
                             Console.BackgroundColor = ConsoleColor.Black;
                         }
                     }
                     else
                     {
                         Console.BackgroundColor = ConsoleColor.DarkBlue;
-                        Console.WriteLine(str + " Skipping >>>>>>>>");
+                        Console.WriteLine(doID + " Skipping >>>>>>>>");
                         Console.BackgroundColor = ConsoleColor.Black;
                     }
                 }
