@@ -316,27 +316,27 @@ namespace MeltaRix
 
         public static bool Login(string url, ref EdgeDriver mydriver, bool FirstTime)
         {
-            bool flag;
+            bool loggedIn;
             try
             {
                 mydriver.Navigate().GoToUrl(url);
                 if (FirstTime)
                 {
-                    IWebElement webElement1 = mydriver.FindElement(By.XPath("//input[contains(@id, 'email')]"));
-                    IWebElement webElement2 = mydriver.FindElement(By.XPath("//input[contains(@id, 'password')]"));
-                    webElement1.Clear();
-                    webElement1.SendKeys("host@mail.example");
-                    webElement2.Clear();
-                    webElement2.SendKeys("PASSWORD_PLACEHOLDER");
+                    IWebElement emailField = mydriver.FindElement(By.XPath("//input[contains(@id, 'email')]"));
+                    IWebElement passwordField = mydriver.FindElement(By.XPath("//input[contains(@id, 'password')]"));
+                    emailField.Clear();
+                    emailField.SendKeys("host@mail.example");
+                    passwordField.Clear();
+                    passwordField.SendKeys("PASSWORD_PLACEHOLDER");
                     mydriver.FindElement(By.XPath("//button[contains(@type, 'submit')]")).Submit();
                 }
-                flag = true;
+                loggedIn = true;
             }
             catch (Exception)
             {
-                flag = false;
+                loggedIn = false;
             }
-            return flag;
+            return loggedIn;
         }
 
         public static void GoogleSearch(EdgeDriver myDriver, string SearchString)
@@ -364,12 +364,12 @@ namespace MeltaRix
             try
             {
                 mydriver.Navigate().GoToUrl(url);
-                IWebElement webElement1 = mydriver.FindElement(By.XPath("//input[contains(@id, 'emailInput')]"));
-                IWebElement webElement2 = mydriver.FindElement(By.XPath("//input[contains(@id, 'txtPasswword')]"));
-                webElement1.Clear();
-                webElement1.SendKeys(user);
-                webElement2.Clear();
-                webElement2.SendKeys(pass);
+                IWebElement emailField = mydriver.FindElement(By.XPath("//input[contains(@id, 'emailInput')]"));
+                IWebElement passwordField = mydriver.FindElement(By.XPath("//input[contains(@id, 'txtPasswword')]"));
+                emailField.Clear();
+                emailField.SendKeys(user);
+                passwordField.Clear();
+                passwordField.SendKeys(pass);
                 mydriver.FindElement(By.XPath("//button[contains(@type, 'submit')]")).Submit();
             }
             catch (Exception ex)
@@ -381,36 +381,36 @@ namespace MeltaRix
         public static int GetResult(ref EdgeDriver myDriver)
         {
             int tries = 0;
-            string s;
+            string digits;
             while (true)
             {
                 Thread.Sleep(1000);
-                s = "";
-                string str1 = myDriver.PageSource;
-                string str2 = Regex.Split(str1, " Total number of plays")[0];
-                int num = str2.Length - 1;
-                for (int startIndex = num; startIndex >= 0; startIndex += -1)
+                digits = "";
+                string page = myDriver.PageSource;
+                string beforePlays = Regex.Split(page, " Total number of plays")[0];
+                int lastIndex = beforePlays.Length - 1;
+                for (int index = lastIndex; index >= 0; index += -1)
                 {
-                    if (Versioned.IsNumeric(str2.ElementAt(startIndex)))
-                        s += Conversions.ToString(str2.ElementAt(startIndex));
+                    if (Versioned.IsNumeric(beforePlays.ElementAt(index)))
+                        digits += Conversions.ToString(beforePlays.ElementAt(index));
                     else
                         break;
                 }
-                if (Versioned.IsNumeric(s))
+                if (Versioned.IsNumeric(digits))
                     break;
                 else if (tries < 60)
                 {
                     ++tries;
-                    Console.WriteLine(Conversions.ToString(tries) + " " + s);
+                    Console.WriteLine(Conversions.ToString(tries) + " " + digits);
                 }
                 else
                 {
-                    s = "0";
+                    digits = "0";
                     break;
                 }
             }
-            s = Strings.StrReverse(s);
-            return Conversions.ToInteger(s);
+            digits = Strings.StrReverse(digits);
+            return Conversions.ToInteger(digits);
         }
 
         public static string GetSpotify(ref IWebDriver myDriver)
