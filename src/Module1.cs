@@ -420,8 +420,8 @@ namespace MeltaRix
             Thread.Sleep(10000);
             HTML html = new HTML(myDriver.PageSource);
             string Body = html.GetOneOuter("body");
-            string stringInBetween = html.GetStringInBetween(ref Body, "/episode/", "><h4 class=");
-            string Spotify = "https://open.spotify.com/episode/" + stringInBetween;
+            string episodeID = html.GetStringInBetween(ref Body, "/episode/", "><h4 class=");
+            string Spotify = "https://open.spotify.com/episode/" + episodeID;
             return Spotify;
         }
 
@@ -432,8 +432,8 @@ namespace MeltaRix
             Thread.Sleep(10000);
             HTML html = new HTML(myDriver.PageSource);
             string Body = html.GetOneOuter("body");
-            string stringInBetween = html.GetStringInBetween(ref Body, "https://anchor.fm/samplepodcast/episodes/", "data-vars-outbound-link=").Replace("\"", "");
-            string Anchor = "https://anchor.fm/samplepodcast/episodes/" + Strings.Trim(stringInBetween);
+            string episodePath = html.GetStringInBetween(ref Body, "https://anchor.fm/samplepodcast/episodes/", "data-vars-outbound-link=").Replace("\"", "");
+            string Anchor = "https://anchor.fm/samplepodcast/episodes/" + Strings.Trim(episodePath);
             return Anchor;
         }
 
@@ -444,11 +444,11 @@ namespace MeltaRix
             Thread.Sleep(10000);
             HTML html = new HTML(myDriver.PageSource);
             HtmlNode[] nodesContaining = html.GetNodesContaining("body", "D9uPgd", "jsname", "ma59G");
-            int num = nodesContaining.Count() - 1;
-            for (int index = 0; index <= num; ++index)
+            int endIndex = nodesContaining.Count() - 1;
+            for (int index = 0; index <= endIndex; ++index)
             {
-                string String = nodesContaining[index].OuterHtml;
-                return html.GetStringInBetween(ref String, "href=", " data").Replace("./", "https://podcasts.google.com/");
+                string outerHtml = nodesContaining[index].OuterHtml;
+                return html.GetStringInBetween(ref outerHtml, "href=", " data").Replace("./", "https://podcasts.google.com/");
             }
             return "None";
         }
@@ -461,20 +461,20 @@ namespace MeltaRix
                 Thread.Sleep(10000);
                 HTML html = new HTML(myDriver.PageSource);
                 string Body = html.GetOneOuter("body");
-                string str = "ERROR";
-                string[] strArray1 = mySearch.Split(new char[] { '+' });
-                string stringToReplace = strArray1[Information.UBound(strArray1, 1) - 2].Replace(",", "");
-                string stringToReplace2 = strArray1[Information.UBound(strArray1, 1) - 1].Replace(",", "");
-                if (Body.Contains(stringToReplace) & Body.Contains(stringToReplace2))
+                string video = "ERROR";
+                string[] words = mySearch.Split(new char[] { '+' });
+                string guestFirstName = words[Information.UBound(words, 1) - 2].Replace(",", "");
+                string guestLastName = words[Information.UBound(words, 1) - 1].Replace(",", "");
+                if (Body.Contains(guestFirstName) & Body.Contains(guestLastName))
                 {
-                    str = html.GetStringInBetween(ref Body, "https://www.youtube.com/watch?", "data-ved=");
-                    string[] strArray2 = str.Split(new char[] { ' ' });
-                    str = strArray2[0].Replace("\"", "");
+                    video = html.GetStringInBetween(ref Body, "https://www.youtube.com/watch?", "data-ved=");
+                    string[] parts = video.Split(new char[] { ' ' });
+                    video = parts[0].Replace("\"", "");
                 }
                 EdgeDriver driver = (EdgeDriver)myDriver;
                 KillDriver(ref driver, "Google");
                 myDriver = driver;
-                return "https://www.youtube.com/watch" + str;
+                return "https://www.youtube.com/watch" + video;
             }
             catch (Exception)
             {
