@@ -511,7 +511,7 @@ namespace MeltaRix
             try
             {
                 string url = "https://anchor.fm/dashboard/episodes/";
-                int ClickTime;
+                int tries;
                 if (FirstTime)
                 {
                     EdgeDriver driver = (EdgeDriver)myDriver;
@@ -520,50 +520,50 @@ namespace MeltaRix
                 }
                 else
                     myDriver.Navigate().GoToUrl(url);
-                ClickTime = 0;
+                tries = 0;
                 HTML html;
-                HtmlNode htmlNode;
+                HtmlNode listNode;
                 while (true)
                 {
                     myDriver.Manage().Window.Maximize();
                     Thread.Sleep(10000);
                     html = new HTML(myDriver.PageSource);
-                    htmlNode = html.GetNodeContaining("body", "css-urc5lr", "class", "css-urc5lr");
-                    if (htmlNode != null || ClickTime >= 60)
+                    listNode = html.GetNodeContaining("body", "css-urc5lr", "class", "css-urc5lr");
+                    if (listNode != null || tries >= 60)
                         break;
-                    ++ClickTime;
+                    ++tries;
                     
                 }
-                HtmlNode[] children = html.GetChildNodes(htmlNode);
-                string[] strArray1 = new string[1];
+                HtmlNode[] children = html.GetChildNodes(listNode);
+                string[] newEpisodes = new string[1];
                 int endIndex = children.Length - 1;
                 for (int index = 0; index <= endIndex; ++index)
                 {
-                    string html1 = children[index].OuterHtml;
-                    if (!Strings.LCase(html1).Contains("scheduled for"))
+                    string episodeHtml = children[index].OuterHtml;
+                    if (!Strings.LCase(episodeHtml).Contains("scheduled for"))
                     {
-                        string s1 = html.GetStringInBetween(ref html1, "episode-", "navigate to podcast episode:");
-                        string[] strArray2 = s1.Split(new char[] { ' ' });
-                        s1 = strArray2[0].Replace("\"", "");
-                        string stringInBetween1 = Strings.Trim(html.GetStringInBetween(ref html1, "navigate to podcast episode:", "</div></div><div class="));
-                        string[] strArray3 = stringInBetween1.Split(new char[] { '>' });
-                        string urlified = strArray3[0];
-                        s1 = s1 + " DOD " + urlified;
-                        if (!s1.Contains("ERROR"))
+                        string episode = html.GetStringInBetween(ref episodeHtml, "episode-", "navigate to podcast episode:");
+                        string[] parts = episode.Split(new char[] { ' ' });
+                        episode = parts[0].Replace("\"", "");
+                        string titleHtml = Strings.Trim(html.GetStringInBetween(ref episodeHtml, "navigate to podcast episode:", "</div></div><div class="));
+                        string[] titleParts = titleHtml.Split(new char[] { '>' });
+                        string episodeTitle = titleParts[0];
+                        episode = episode + " DOD " + episodeTitle;
+                        if (!episode.Contains("ERROR"))
                         {
-                            strArray1[Information.UBound(strArray1, 1)] = s1;
-                            strArray1 = (string[])Utils.CopyArray(strArray1, new string[strArray1.Length + 1]);
+                            newEpisodes[Information.UBound(newEpisodes, 1)] = episode;
+                            newEpisodes = (string[])Utils.CopyArray(newEpisodes, new string[newEpisodes.Length + 1]);
                         }
                     }
                 }
-                if (Information.UBound(strArray1, 1) > 0)
+                if (Information.UBound(newEpisodes, 1) > 0)
                 {
-                    strArray1 = (string[])Utils.CopyArray(strArray1, new string[Information.UBound(strArray1, 1)]);
-                    int endIndex2 = Information.UBound(strArray1, 1);
+                    newEpisodes = (string[])Utils.CopyArray(newEpisodes, new string[Information.UBound(newEpisodes, 1)]);
+                    int endIndex2 = Information.UBound(newEpisodes, 1);
                     for (int index = 0; index <= endIndex2; ++index)
                     {
-                        string[] strArray2 = Regex.Split(strArray1[index], " DOD ");
-                        DataTable dataTable = mSQL.GetDataTable("ByDate", "", "ASC", "DoID", strArray2[0], "", "", "", "", "", "");
+                        string[] idAndTitle = Regex.Split(newEpisodes[index], " DOD ");
+                        DataTable dataTable = mSQL.GetDataTable("ByDate", "", "ASC", "DoID", idAndTitle[0], "", "", "", "", "", "");
                         if (dataTable != null)
                         {
                             if (dataTable.Rows.Count == 0)
@@ -571,10 +571,10 @@ namespace MeltaRix
                         }
                         if (dataTable == null)
                         {
-                            object[] objArray = new object[14]
+                            object[] row = new object[14]
                             {
-                                strArray2[0],
-                                strArray2[1],
+                                idAndTitle[0],
+                                idAndTitle[1],
                                 null,
                                 2,
                                 Conversions.ToDate(DateAndTime.Now.ToShortDateString()),
@@ -588,57 +588,57 @@ namespace MeltaRix
                                 null,
                                 null
                             };
-                            object objectValue = mSQL.GetValue("ByDate", "DoID", "DoID", Conversions.ToString(objArray[0]));
-                            if (Information.IsDBNull(objectValue))
-                                objectValue = "";
-                            objArray[2] = "";
-                            if (Operators.CompareString(Strings.Trim(Conversions.ToString(objectValue)), Strings.Trim(Conversions.ToString(objArray[0])), false) != 0)
+                            object keptDoID = mSQL.GetValue("ByDate", "DoID", "DoID", Conversions.ToString(row[0]));
+                            if (Information.IsDBNull(keptDoID))
+                                keptDoID = "";
+                            row[2] = "";
+                            if (Operators.CompareString(Strings.Trim(Conversions.ToString(keptDoID)), Strings.Trim(Conversions.ToString(row[0])), false) != 0)
                             {
-                                string title = Strings.LCase(Conversions.ToString(objArray[1]));
+                                string title = Strings.LCase(Conversions.ToString(row[1]));
                                 if (title.Contains("philosophy") | title.Contains("economics"))
-                                    objArray[2] = "Social";
+                                    row[2] = "Social";
                                 else if (title.Contains("neuro") | title.Contains("bioengineering") | title.Contains("therapeutic"))
-                                    objArray[2] = "Life";
+                                    row[2] = "Life";
                                 else if (title.Contains("physics") | title.Contains("computer") | title.Contains("engineering"))
-                                    objArray[2] = "Physical";
-                                url = "https://anchor.fm/dashboard/episode/" + Conversions.ToString(objArray[0]);
+                                    row[2] = "Physical";
+                                url = "https://anchor.fm/dashboard/episode/" + Conversions.ToString(row[0]);
                                 myDriver.Navigate().GoToUrl(url);
-                                HtmlNode htmlNode1;
-                                ClickTime = 0;
+                                HtmlNode descriptionNode;
+                                tries = 0;
                                 while (true)
                                 {
                                     Thread.Sleep(1000);
                                     html = new HTML(myDriver.PageSource);
-                                    htmlNode1 = html.GetNodeContaining("body", "css-qf46r9", "class", "css-qf46r9");
-                                    if (htmlNode1 != null || ClickTime >= 60)
+                                    descriptionNode = html.GetNodeContaining("body", "css-qf46r9", "class", "css-qf46r9");
+                                    if (descriptionNode != null || tries >= 60)
                                         break;
-                                    ++ClickTime;
-                                    Console.WriteLine(">" + Conversions.ToString(ClickTime));
+                                    ++tries;
+                                    Console.WriteLine(">" + Conversions.ToString(tries));
                                 }
-                                string s1 = htmlNode1.OuterHtml;
-                                string stringInBetween2 = html.GetStringInBetween(ref s1, "><div><p>", "</p>");
-                                objArray[11] = DateAndTime.Now.AddHours(-8.0);
-                                objArray[12] = GetAnchor(ref myDriver);
-                                objArray[7] = stringInBetween2;
-                                if (Operators.CompareString(Conversions.ToString(objArray[2]), "", false) == 0)
+                                string descriptionHtml = descriptionNode.OuterHtml;
+                                string descriptionText = html.GetStringInBetween(ref descriptionHtml, "><div><p>", "</p>");
+                                row[11] = DateAndTime.Now.AddHours(-8.0);
+                                row[12] = GetAnchor(ref myDriver);
+                                row[7] = descriptionText;
+                                if (Operators.CompareString(Conversions.ToString(row[2]), "", false) == 0)
                                 {
-                                    string description = Strings.LCase(Conversions.ToString(objArray[7]));
+                                    string description = Strings.LCase(Conversions.ToString(row[7]));
                                     if (description.Contains("philosophy") | description.Contains("economics"))
-                                        objArray[2] = "Social";
+                                        row[2] = "Social";
                                     else if (description.Contains("neuro") | description.Contains("bioengineering") | description.Contains("therapeutic"))
-                                        objArray[2] = "Life";
+                                        row[2] = "Life";
                                     else if (description.Contains("physics") | description.Contains("computer") | description.Contains("engineering"))
-                                        objArray[2] = "Physical";
+                                        row[2] = "Physical";
                                 }
-                                string[] strArray3 = Conversions.ToString(objArray[1]).Split(new char[] { ' ' });
-                                if (Information.UBound(strArray3, 1) > 1)
+                                string[] words = Conversions.ToString(row[1]).Split(new char[] { ' ' });
+                                if (Information.UBound(words, 1) > 1)
                                 {
-                                    objArray[9] = "https://www.google.com/search?q=Sample+Podcast+Jane+Host+" + strArray3[1] + "+" + strArray3[2].Replace(",", "") + "+YouTube";
-                                    objArray[8] = "http://search.audioburst.com/search?q=" + strArray3[1] + "+" + strArray3[2];
+                                    row[9] = "https://www.google.com/search?q=Sample+Podcast+Jane+Host+" + words[1] + "+" + words[2].Replace(",", "") + "+YouTube";
+                                    row[8] = "http://search.audioburst.com/search?q=" + words[1] + "+" + words[2];
                                 }
-                                objArray[10] = GetSpotify(ref myDriver);
-                                objArray[13] = GetGoogle(ref myDriver);
-                                mSQL.InsertData(objArray, "ByDate");
+                                row[10] = GetSpotify(ref myDriver);
+                                row[13] = GetGoogle(ref myDriver);
+                                mSQL.InsertData(row, "ByDate");
                             }
                         }
                     }
@@ -659,48 +659,48 @@ namespace MeltaRix
             {
                 string url = "https://podcasts.google.com/feed/FEED_ID_PLACEHOLDER";
                 myDriver.Navigate().GoToUrl(url);
-                int num = 0;
+                int tries = 0;
                 HTML html;
-                HtmlNode htmlNode;
+                HtmlNode listNode;
                 while (true)
                 {
                     Thread.Sleep(1000);
                     html = new HTML(myDriver.PageSource);
-                    htmlNode = html.GetNodeContaining("body", "list", "jsname", "quCAxd");
-                    if (htmlNode != null || num >= 60)
+                    listNode = html.GetNodeContaining("body", "list", "jsname", "quCAxd");
+                    if (listNode != null || tries >= 60)
                         break;
-                    ++num;
-                    Console.WriteLine(num);
+                    ++tries;
+                    Console.WriteLine(tries);
                 }
-                HtmlNode[] children = html.GetChildNodes(htmlNode);
-                string[] strArray1 = { "", "" };
+                HtmlNode[] children = html.GetChildNodes(listNode);
+                string[] episode = { "", "" };
                 Console.WriteLine("Children = " + Conversions.ToString(children.Count()));
                 int endIndex = children.Length - 1;
                 for (int index = 0; index <= endIndex; index += 2)
                 {
-                    string String = children[index].OuterHtml;
+                    string episodeHtml = children[index].OuterHtml;
                     try
                     {
-                        string stringInBetween1 = html.GetStringInBetween(ref String, "href=", " data").Replace("./", "https://podcasts.google.com/");
-                        string stringInBetween2 = html.GetStringInBetween(ref String, "e3ZUqe", "</div>");
-                        string[] strArray2 = stringInBetween2.Split(new char[] { '>' });
-                        strArray1[0] = Strings.Trim(strArray2[1]);
-                        strArray1[0] = strArray1[0].Replace("&amp; ", "& ");
-                        strArray2 = strArray1[0].Split(new char[] { ' ' });
-                        strArray1[0] = strArray2[1] + " " + strArray2[2];
-                        stringInBetween2 = html.GetStringInBetween(ref String, "Kwyn5e;", "jscontroller");
-                        strArray2 = stringInBetween2.Split(new char[] { ';' });
-                        strArray1[1] = Strings.Trim(strArray2[0]);
-                        object objectValue = mSQL.GetLikeValue("ByDate", "DoID", "Episode", strArray1[0]);
-                        if (Strings.Len(objectValue) > 1)
+                        string googleLink = html.GetStringInBetween(ref episodeHtml, "href=", " data").Replace("./", "https://podcasts.google.com/");
+                        string text = html.GetStringInBetween(ref episodeHtml, "e3ZUqe", "</div>");
+                        string[] parts = text.Split(new char[] { '>' });
+                        episode[0] = Strings.Trim(parts[1]);
+                        episode[0] = episode[0].Replace("&amp; ", "& ");
+                        parts = episode[0].Split(new char[] { ' ' });
+                        episode[0] = parts[1] + " " + parts[2];
+                        text = html.GetStringInBetween(ref episodeHtml, "Kwyn5e;", "jscontroller");
+                        parts = text.Split(new char[] { ';' });
+                        episode[1] = Strings.Trim(parts[0]);
+                        object doID = mSQL.GetLikeValue("ByDate", "DoID", "Episode", episode[0]);
+                        if (Strings.Len(doID) > 1)
                         {
-                            object obj = mSQL.GetValue("ByDate", "Anchor", "DoID", Conversions.ToString(objectValue));
-                            if (Information.IsDBNull(obj))
-                                obj = "";
-                            if (Strings.Len(Conversions.ToString(obj)) > 2)
+                            object anchorLink = mSQL.GetValue("ByDate", "Anchor", "DoID", Conversions.ToString(doID));
+                            if (Information.IsDBNull(anchorLink))
+                                anchorLink = "";
+                            if (Strings.Len(Conversions.ToString(anchorLink)) > 2)
                             {
-                                mSQL.UpdateValue("ByDate", "Anchor", strArray1[1], "DoID", Conversions.ToString(objectValue), "", "", "", "");
-                                mSQL.UpdateValue("ByDate", "Google", stringInBetween1, "DoID", Conversions.ToString(objectValue), "", "", "", "");
+                                mSQL.UpdateValue("ByDate", "Anchor", episode[1], "DoID", Conversions.ToString(doID), "", "", "", "");
+                                mSQL.UpdateValue("ByDate", "Google", googleLink, "DoID", Conversions.ToString(doID), "", "", "", "");
                             }
                         }
                     }
