@@ -733,18 +733,18 @@ namespace MeltaRix
 
         public static void Center(IntPtr handle, Size sz)
         {
-            int num1 = 4;
-            int num2 = 64;
-            int smIndex1 = 0;
-            int smIndex2 = 1;
-            int systemMetrics1 = GetSystemMetrics(smIndex1);
-            int systemMetrics2 = GetSystemMetrics(smIndex2);
-            double num3 = (systemMetrics1 - sz.Width) / 2.0;
-            double num4 = (systemMetrics2 - sz.Height) / 2.0;
+            int noZOrder = 4;
+            int showWindow = 64;
+            int screenWidthIndex = 0;
+            int screenHeightIndex = 1;
+            int screenWidth = GetSystemMetrics(screenWidthIndex);
+            int screenHeight = GetSystemMetrics(screenHeightIndex);
+            double centerX = (screenWidth - sz.Width) / 2.0;
+            double centerY = (screenHeight - sz.Height) / 2.0;
             double x = 950;
             double y = 10;
             int hWndInsertAfter = 0;
-            uint uFlags = checked((uint)(num1 | num2));
+            uint uFlags = checked((uint)(noZOrder | showWindow));
             SetWindowPos(handle, (IntPtr) hWndInsertAfter, checked((int)Math.Round(x)), checked((int)Math.Round(y)), sz.Width, sz.Height, uFlags);
         }
     }
