@@ -240,10 +240,7 @@ namespace MeltaRix
                                 myDriver.Dispose();
                                 Console.WriteLine(doID + " Abandoning >>>>>>>>");
                                 Thread.Sleep(5000);
-                                myDriver = new EdgeDriver();
-                                myDriver.Manage().Timeouts().ImplicitWait = new TimeSpan(0, 5, 0);
-                                TimeSpan pageLoad = myDriver.Manage().Timeouts().PageLoad;
-                                myDriver.Manage().Timeouts().PageLoad = pageLoad.Add(TimeSpan.FromSeconds(300.0));
+                                myDriver = SetDriver();
                                 FirstTime = true;
                                 continue;
                             }
