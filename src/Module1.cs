@@ -468,17 +468,17 @@ namespace MeltaRix
                     string[] parts = video.Split(new char[] { ' ' });
                     video = parts[0].Replace("\"", "");
                 }
-                EdgeDriver driver = (EdgeDriver)myDriver;
-                KillDriver(ref driver, "Google");
-                myDriver = driver;
                 return "https://www.youtube.com/watch" + video;
             }
             catch (Exception)
             {
+                return mySearch;
+            }
+            finally
+            {
                 EdgeDriver driver = (EdgeDriver)myDriver;
                 KillDriver(ref driver, "Google");
                 myDriver = driver;
-                return mySearch;
             }
         }
 
